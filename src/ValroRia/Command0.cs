@@ -1,0 +1,124 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace ValroRia
+{
+    [Transaction(TransactionMode.Manual)]
+    public class Command0 : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            return Execute(commandData.Application);
+        }
+
+        public Result Execute(UIApplication uiapp)
+        {
+            try
+            {
+                Document doc = uiapp.ActiveUIDocument.Document;
+                // Project parameters are bound only in project documents, so family documents are
+                // skipped.
+                if (!doc.IsFamilyDocument)
+                {
+                    using (Transaction t = new Transaction(doc, "ParamBinding"))
+                    {
+                        t.Start();
+                        CategorySet catSet = new CategorySet();
+                        // First() throws if the category is absent; the outer catch then hides
+                        // that, and the command still reports success.
+                        Category cat = doc.Settings.Categories.Cast<Category>().ToList().Where(x => x.Id.IntegerValue == -2008000).First();
+                        Category cat1 = doc.Settings.Categories.Cast<Category>().ToList().Where(x => x.Id.IntegerValue == -2008010).First();
+                        catSet.Insert(cat);
+                        catSet.Insert(cat1);
+                        // A binding error is shown to the user, but the transaction is still
+                        // committed, keeping whatever bindings were made before the error.
+                        try
+                        {
+                            Command0.VytvoritProjektovyParametrZTXT(doc.Application, catSet, true);
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Windows.Forms.MessageBox.Show(ex.Message.ToString() + System.Environment.NewLine + ex.StackTrace);
+                        }
+                        t.Commit();
+                    }
+
+                }
+            }
+            catch
+            {
+            }
+            return Result.Succeeded;
+        }
+
+        public static bool VytvoritProjektovyParametrZTXT(Autodesk.Revit.ApplicationServices.Application app, CategorySet cats, bool inst)
+        {
+            CategorySet currentCategories = new CategorySet();
+            foreach (Category c in cats)
+            {
+                // Categories that cannot take bound parameters are dropped here, so an insert
+                // never sees them.
+                if (c.AllowsBoundParameters == true)
+                {
+                    currentCategories.Insert(c);
+                }
+            }
+
+            CategorySet currentCategoriesFabPart = new CategorySet();
+            foreach (Category c in cats)
+            {
+                if (c.Id.IntegerValue == -2008000 && c.AllowsBoundParameters == true)
+                {
+                    currentCategoriesFabPart.Insert(c);
+                }
+            }
+
+            // The user's shared parameter file setting is saved here and put back after binding,
+            // so the add-in's own file is used only for this run.
+            string PF = app.SharedParametersFilename;
+            string tempfile = @"C:\ProgramData\Autodesk\ApplicationPlugins\ValroRia\Ixvelix_SharedParameters.txt";
+            app.SharedParametersFilename = tempfile;
+            bool inserted = true;
+            DefinitionFile defintionF = app.OpenSharedParameterFile();
+            // Only the first group in the file is read; definitions in any later group are never
+            // bound.
+            foreach (ExternalDefinition extDef in defintionF.Groups.FirstOrDefault().Definitions)
+            {
+                // Any name containing "Distribution" goes to the first category alone, in a fixed
+                // group; every other definition goes to both categories, in its own group.
+                if (extDef.Name.Contains("Distribution") || extDef.Name == "Distribution")
+                {
+                    InstanceBinding gInst = app.Create.NewInstanceBinding(currentCategoriesFabPart);
+                    if (new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(extDef, gInst, (BuiltInParameterGroup)(-5000127)) == false)
+                    {
+                        inserted = false;
+                    }
+                    else
+                    {
+                        inserted = true;
+                    }
+                }
+                else
+                {
+                    InstanceBinding gInst = app.Create.NewInstanceBinding(currentCategories);
+                    if (new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(extDef, gInst, extDef.ParameterGroup) == false)
+                    {
+                        inserted = false;
+                    }
+                    else
+                    {
+                        inserted = true;
+                    }
+                }
+            }
+            app.SharedParametersFilename = PF;
+            // Only the last definition's insert decides this result, so an earlier failure is
+            // hidden when a later insert succeeds.
+            return inserted;
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+
+namespace ZenneDex.Methods
+{
+    /// <summary>
+    /// Date-time comparison helpers.
+    /// </summary>
+    public static class Time
+    {
+        /// <summary>
+        /// True when the two times are at most tolerance seconds apart in either direction, e.g.
+        /// 10:00:00 and 10:00:05 with tolerance 5 match, with 4 they do not.
+        /// </summary>
+        public static bool CompareDatetime(this DateTime firstDateTime, DateTime secondDateTime, int tolerance)
+        {
+            if (firstDateTime.CompareTo(secondDateTime) == 0)
+            {
+                return true;
+            }
+
+            if (firstDateTime < secondDateTime)
+            {
+                int timeSpan = firstDateTime.AddSeconds(tolerance).CompareTo(secondDateTime);
+                if (timeSpan == 0 || timeSpan == 1)
+                {
+                    
+
+                    return true;
+                }
+            }
+            else
+            {
+                int timeSpan = secondDateTime.AddSeconds(tolerance).CompareTo(firstDateTime);
+
+                if (timeSpan == 0 || timeSpan == 1)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}
