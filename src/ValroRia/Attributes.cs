@@ -240,9 +240,7 @@ namespace ValroRia
                             }
                             else
                             {
-                                // This branch returns "N/A" without the trailing newline, unlike
-                                // every other return in this method.
-                                return "N/A";
+                                return "N/A" + System.Environment.NewLine;
                             }
                         }
                     }

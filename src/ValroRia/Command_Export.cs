@@ -46,7 +46,7 @@ namespace ValroRia
         /// and mechanical fitting is written as a "$part" block. The text is then encrypted into
         /// the chosen file.
         /// </summary>
-        public Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, ElementSet elements)
+        public Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, ElementSet elementSet)
         {
             UIApplication uiapp = commandData.Application;
             UIDocument uidoc = uiapp.ActiveUIDocument;

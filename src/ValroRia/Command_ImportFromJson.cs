@@ -5,7 +5,6 @@ using Autodesk.Revit.UI;
 
 namespace ValroRia
 {
-    [TransactionAttribute(TransactionMode.Manual)]
     public partial class Command_Import : IExternalCommand
     {
         /// <summary>
