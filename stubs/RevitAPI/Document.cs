@@ -188,9 +188,7 @@ namespace Autodesk.Revit.DB
                 if (Math.Abs(p.Subtract(plane.Origin).DotProduct(plane.Normal)) > 1e-6) throw new ArgumentException("The curve does not lie in the sketch plane.");
             }
             Location = new LocationCurve { Curve = curve };
-            SketchPlane = sketchPlane;
         }
-        public SketchPlane SketchPlane { get; }
     }
 
     public class Reference

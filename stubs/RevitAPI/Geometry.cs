@@ -32,7 +32,6 @@ namespace Autodesk.Revit.DB
         public double GetLength() => Math.Sqrt(DotProduct(this));
         public XYZ Normalize() => Divide(GetLength());
         public double DistanceTo(XYZ o) => Subtract(o).GetLength();
-        public bool IsAlmostEqualTo(XYZ o) => DistanceTo(o) < 1e-9;
 
         /// <summary>
         /// The angle from this vector to right, both projected on the plane of normal, turning
@@ -151,14 +150,13 @@ namespace Autodesk.Revit.DB
         public XYZ Origin { get; private set; }
         public XYZ Normal { get; private set; }
         public XYZ XVec { get; private set; }
-        public XYZ YVec { get; private set; }
 
         public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin)
         {
             XYZ n = normal.Normalize();
             XYZ other = Math.Abs(n.Z) < 0.9 ? XYZ.BasisZ : XYZ.BasisX;
             XYZ x = other.CrossProduct(n).Normalize();
-            return new Plane { Origin = origin, Normal = n, XVec = x, YVec = n.CrossProduct(x) };
+            return new Plane { Origin = origin, Normal = n, XVec = x };
         }
     }
 

@@ -19,7 +19,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<Connector> list;
         internal ConnectorSet(IEnumerable<Connector> connectors) { list = connectors.ToList(); }
-        public int Size => list.Count;
         public IEnumerator<Connector> GetEnumerator() => list.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -34,7 +34,7 @@ namespace Autodesk.Revit.DB
         PG_IDENTITY_DATA = -5000100
     }
 
-    public enum StorageType { None, Integer, Double, String, ElementId }
+    internal enum StorageType { None, Integer, Double, String, ElementId }
 
     public class ForgeTypeId
     {
@@ -99,8 +99,7 @@ namespace Autodesk.Revit.DB
 
     public class ExternalDefinition : Definition
     {
-        internal ExternalDefinition(string name, Guid guid, string dataType) : base(name, dataType) { GUID = guid; }
-        public Guid GUID { get; }
+        internal ExternalDefinition(string name, string dataType) : base(name, dataType) { }
         public BuiltInParameterGroup ParameterGroup => BuiltInParameterGroup.INVALID;
     }
 
@@ -155,7 +154,7 @@ namespace Autodesk.Revit.DB
                 }
                 else if (cells[0] == "PARAM")
                 {
-                    groups[cell("GROUP")].Definitions.list.Add(new ExternalDefinition(cell("NAME"), new Guid(cell("GUID")), cell("DATATYPE")));
+                    groups[cell("GROUP")].Definitions.list.Add(new ExternalDefinition(cell("NAME"), cell("DATATYPE")));
                 }
             }
             return file;
@@ -218,8 +217,7 @@ namespace Autodesk.Revit.DB
         }
 
         public Definition Definition { get; }
-        public bool IsReadOnly => computed != null;
-        public StorageType StorageType
+        private StorageType StorageType
         {
             get { return StorageOf(computed != null ? computed() : value); }
         }
@@ -253,7 +251,7 @@ namespace Autodesk.Revit.DB
         private bool SetValue(object newValue)
         {
             element.Document.Modifying();
-            if (IsReadOnly || StorageType != StorageOf(newValue)) return false;
+            if (computed != null || StorageType != StorageOf(newValue)) return false;
             value = newValue;
             return true;
         }

@@ -47,7 +47,7 @@ namespace ValroRia.Tests
         public void ImportMakesSizesAndJoinsADuctAnElbowAndADuct()
         {
             Model m = new Model();
-            string example = Path.Combine(Environment.GetEnvironmentVariable("REVIT_DRIVE_C"), "..", "examples", "duct-elbow-duct.txt");
+            string example = Path.Combine(Model.Root, "examples", "duct-elbow-duct.txt");
 
             Assert.Equal(Result.Succeeded, Import(m, Encrypted(File.ReadAllText(example)), out string message));
 

@@ -22,17 +22,23 @@ namespace ValroRia.Tests
 
         static Model()
         {
+            DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "ValroRia.sln")))
+            {
+                dir = dir.Parent;
+            }
+            Root = dir.FullName;
             // The add-in's files are on the stand-in's drive C:, which the build fills in the checkout.
             if (Environment.GetEnvironmentVariable("REVIT_DRIVE_C") == null)
             {
-                DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!File.Exists(Path.Combine(dir.FullName, "ValroRia.sln")))
-                {
-                    dir = dir.Parent;
-                }
-                Environment.SetEnvironmentVariable("REVIT_DRIVE_C", Path.Combine(dir.FullName, "drive_c"));
+                Environment.SetEnvironmentVariable("REVIT_DRIVE_C", Path.Combine(Root, "drive_c"));
             }
         }
+
+        /// <summary>
+        /// The checkout's root folder.
+        /// </summary>
+        public static string Root { get; }
 
         public Model()
         {
