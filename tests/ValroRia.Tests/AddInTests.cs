@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
@@ -52,6 +55,35 @@ namespace ValroRia.Tests
             UpdaterRegistry.RegisterUpdater(new IxvelixUpdater(addIn));
             UpdaterRegistry.UnregisterUpdater(new IxvelixUpdater(addIn).GetUpdaterId());
             UpdaterRegistry.RegisterUpdater(new IxvelixUpdater(addIn));
+        }
+
+        [Fact]
+        public void TheRibbonIconsAreReadFromTheAddInLoadedFromItsFolder()
+        {
+            // As in Revit: another program's folder and configuration, and the add-in loaded from the folder that the manifest names.
+            string addIn = Path.Combine(Environment.GetEnvironmentVariable("REVIT_DRIVE_C"), "ProgramData", "Autodesk", "ApplicationPlugins", "ValroRia", "ValroRia.dll");
+            AppDomain revit = AppDomain.CreateDomain("Revit", null, new AppDomainSetup { ApplicationBase = Path.GetTempPath() });
+            try
+            {
+                IconReader reader = (IconReader)revit.CreateInstanceFromAndUnwrap(typeof(IconReader).Assembly.Location, typeof(IconReader).FullName);
+                foreach (string icon in new[] { "PHD_vybrani", "PHD_export", "PHD_import" })
+                {
+                    Assert.Equal("32x32", reader.Size(addIn, icon));
+                }
+            }
+            finally
+            {
+                AppDomain.Unload(revit);
+            }
+        }
+
+        public class IconReader : MarshalByRefObject
+        {
+            public string Size(string addIn, string icon)
+            {
+                Bitmap bitmap = (Bitmap)Assembly.LoadFrom(addIn).GetType("ValroRia.Properties.Resources").GetProperty(icon, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                return bitmap.Width + "x" + bitmap.Height;
+            }
         }
 
         [Fact]
