@@ -61,9 +61,10 @@ namespace ValroRia
 
 
 
-            pb1001.LargeImage = Imaging.CreateBitmapSourceFromHBitmap(Resources.PHD_vybrani.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(32, 32));
-            pb1002.LargeImage = Imaging.CreateBitmapSourceFromHBitmap(Resources.PHD_export.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(32, 32));
-            pb1003.LargeImage = Imaging.CreateBitmapSourceFromHBitmap(Resources.PHD_import.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(32, 32));
+            // The library's conversion releases each icon's HBITMAP once it is copied.
+            pb1001.LargeImage = ZenneDex.Methods.Images.Bitmap2BitmapSource(Resources.PHD_vybrani, 32);
+            pb1002.LargeImage = ZenneDex.Methods.Images.Bitmap2BitmapSource(Resources.PHD_export, 32);
+            pb1003.LargeImage = ZenneDex.Methods.Images.Bitmap2BitmapSource(Resources.PHD_import, 32);
 
 
 

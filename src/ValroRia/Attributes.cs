@@ -166,9 +166,10 @@ namespace ValroRia
                     // with the same display name is ignored. The 0.001 tolerance is in Revit
                     // internal units (feet). Example: Diameter 0.5 gives radius 0.25, an offset of
                     // 0.2505 differs by 0.0005 and yields "2", while 0.26 yields "7". If no such
-                    // parameter exists, FirstOrDefault gives null and AsDouble throws.
-                    if(Math.Abs(instance.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset")
-                        .FirstOrDefault(a => (BuiltInParameter)((a.Definition as InternalDefinition).BuiltInParameter) == BuiltInParameter.INVALID).AsDouble() - d.Diameter / 2) < 0.001)
+                    // parameter exists, the offset is unknown and the Void counts as "7".
+                    Parameter offset = instance.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset")
+                        .FirstOrDefault(a => (BuiltInParameter)((a.Definition as InternalDefinition).BuiltInParameter) == BuiltInParameter.INVALID);
+                    if(offset != null && Math.Abs(offset.AsDouble() - d.Diameter / 2) < 0.001)
                     {
                         return ("2" + System.Environment.NewLine);
                     }

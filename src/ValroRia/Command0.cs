@@ -28,8 +28,8 @@ namespace ValroRia
                     {
                         t.Start();
                         CategorySet catSet = new CategorySet();
-                        // First() throws if the category is absent; the outer catch then hides
-                        // that, and the command still reports success.
+                        // First() throws if the category is absent; the outer catch then reports
+                        // the command as failed.
                         Category cat = doc.Settings.Categories.Cast<Category>().ToList().Where(x => x.Id.IntegerValue == -2008000).First();
                         Category cat1 = doc.Settings.Categories.Cast<Category>().ToList().Where(x => x.Id.IntegerValue == -2008010).First();
                         catSet.Insert(cat);
@@ -51,6 +51,7 @@ namespace ValroRia
             }
             catch
             {
+                return Result.Failed;
             }
             return Result.Succeeded;
         }
@@ -83,39 +84,46 @@ namespace ValroRia
             string tempfile = @"C:\ProgramData\Autodesk\ApplicationPlugins\ValroRia\Ixvelix_SharedParameters.txt";
             app.SharedParametersFilename = tempfile;
             bool inserted = true;
-            DefinitionFile defintionF = app.OpenSharedParameterFile();
-            // Only the first group in the file is read; definitions in any later group are never
-            // bound.
-            foreach (ExternalDefinition extDef in defintionF.Groups.FirstOrDefault().Definitions)
+            // The finally puts the setting back even when the file is missing or a binding throws.
+            try
             {
-                // Any name containing "Distribution" goes to the first category alone, in a fixed
-                // group; every other definition goes to both categories, in its own group.
-                if (extDef.Name.Contains("Distribution") || extDef.Name == "Distribution")
+                DefinitionFile defintionF = app.OpenSharedParameterFile();
+                // Only the first group in the file is read; definitions in any later group are never
+                // bound.
+                foreach (ExternalDefinition extDef in defintionF.Groups.FirstOrDefault().Definitions)
                 {
-                    InstanceBinding gInst = app.Create.NewInstanceBinding(currentCategoriesFabPart);
-                    if (new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(extDef, gInst, (BuiltInParameterGroup)(-5000127)) == false)
+                    // Any name containing "Distribution" goes to the first category alone, in a fixed
+                    // group; every other definition goes to both categories, in its own group.
+                    if (extDef.Name.Contains("Distribution") || extDef.Name == "Distribution")
                     {
-                        inserted = false;
+                        InstanceBinding gInst = app.Create.NewInstanceBinding(currentCategoriesFabPart);
+                        if (new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(extDef, gInst, (BuiltInParameterGroup)(-5000127)) == false)
+                        {
+                            inserted = false;
+                        }
+                        else
+                        {
+                            inserted = true;
+                        }
                     }
                     else
                     {
-                        inserted = true;
-                    }
-                }
-                else
-                {
-                    InstanceBinding gInst = app.Create.NewInstanceBinding(currentCategories);
-                    if (new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(extDef, gInst, extDef.ParameterGroup) == false)
-                    {
-                        inserted = false;
-                    }
-                    else
-                    {
-                        inserted = true;
+                        InstanceBinding gInst = app.Create.NewInstanceBinding(currentCategories);
+                        if (new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(extDef, gInst, extDef.ParameterGroup) == false)
+                        {
+                            inserted = false;
+                        }
+                        else
+                        {
+                            inserted = true;
+                        }
                     }
                 }
             }
-            app.SharedParametersFilename = PF;
+            finally
+            {
+                app.SharedParametersFilename = PF;
+            }
             // Only the last definition's insert decides this result, so an earlier failure is
             // hidden when a later insert succeeds.
             return inserted;

@@ -90,7 +90,13 @@ namespace ValroRia
             mainWindow.Show();
             System.Windows.Threading.Dispatcher.Run();
 
-            if (MainWindow.success)
+            // The offset is converted to feet, the internal unit of every length written
+            // below.
+            string odsazeni = MainWindow.ValueIfFromImperialormmToFoots(Properties.Settings.Default.odsazeni);
+            bool pomer = Properties.Settings.Default.Pomer;
+            // Without a ratio, an offset of 0 creates nothing, so the old voids are not deleted
+            // either and the failure message at the end is shown.
+            if (MainWindow.success && (pomer || ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni, 0) != 0))
             {
                 string errormessage = "";
                 List<DuctWithOffset> DuctsWOffset = new List<DuctWithOffset>();
@@ -129,14 +135,8 @@ namespace ValroRia
                 }
                 #endregion
                 #region all
-                // The offset is converted to feet, the internal unit of every length written
-                // below.
-                string odsazeni = MainWindow.ValueIfFromImperialormmToFoots(Properties.Settings.Default.odsazeni);
-                bool pomer = Properties.Settings.Default.Pomer;
-
-                // When no ratio is chosen and the offset parses to 0, none of the regeneration
-                // runs. Control falls through to the failure message at the end, even though the
-                // old voids were already deleted by the transaction above.
+                // Always true here: a zero offset without a ratio has already gone to the failure
+                // message at the end, before any void was deleted.
                 if (pomer || ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni, 0) != 0)
                 {
                     if (Properties.Settings.Default.ChooseAll)
@@ -508,6 +508,9 @@ namespace ValroRia
                                 {
                                     List<Connector> connectors = (from Connector a in ((FamilyInstance)Fitting).MEPModel.ConnectorManager.Connectors select a).ToList();
                                     connectors = connectors.OrderBy(delegate (Connector a) { return a.Id; }).ToList();
+                                    // A rectangular first connector reverses the order, so the
+                                    // offsets start from the highest connector Id.
+                                    if ((from Connector a in connectors select a).First().Shape == ConnectorProfileType.Rectangular) connectors = connectors.OrderByDescending(delegate (Connector a) { return a.Id; }).ToList();
                                     // Without the ratio, each offset is the connector diameter
                                     // minus the fixed offset in feet. For example, a radius of 0.5
                                     // ft with an offset of 0.1 gives 0.9.
@@ -1100,9 +1103,9 @@ namespace ValroRia
                                             {
                                                 List<Connector> connectors = (from Connector a in ((FamilyInstance)Fitting).MEPModel.ConnectorManager.Connectors select a).ToList();
                                                 connectors = connectors.OrderBy(delegate (Connector a) { return a.Id; }).ToList();
-                                                // In this branch only, a rectangular first connector
-                                                // reverses the order, so the offsets start from the
-                                                // highest connector Id.
+                                                // Without the ratio, as in whole-model mode, a
+                                                // rectangular first connector reverses the order, so
+                                                // the offsets start from the highest connector Id.
                                                 if ((from Connector a in connectors select a).First().Shape == ConnectorProfileType.Rectangular) connectors = connectors.OrderByDescending(delegate (Connector a) { return a.Id; }).ToList();
                                                 if (connectors.Count == 2)
                                                 {

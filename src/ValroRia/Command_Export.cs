@@ -105,8 +105,9 @@ namespace ValroRia
             InsertValueToIDParameter(null, doc, null, "CreateAll");
 
             // Each duct adds an entry for its whole system, so a system with n ducts is added n
-            // times. The duplicates are removed after the loop. Every duct must have a MEPSystem,
-            // because a null MEPSystem throws here.
+            // times. The duplicates are removed after the loop. A duct with no MEPSystem belongs to
+            // no system to export, so it is left out.
+            ducts.RemoveAll(a => a.MEPSystem == null);
             foreach (var d in ducts)
             {
                 List<Element> ductList = ducts.FindAll(a => a.MEPSystem.Id.IntegerValue == d.MEPSystem.Id.IntegerValue).Cast<Element>().ToList();
@@ -142,7 +143,16 @@ namespace ValroRia
                 // increased for it.
                 if (MessageBox.Show(Attributes.FromDictionary("L16"), Attributes.FromDictionary("L15"), MessageBoxButton.OKCancel, MessageBoxImage.Information, MessageBoxResult.OK) == MessageBoxResult.OK)
                 {
-                    Reference selRef = uidoc.Selection.PickObject(ObjectType.Element);
+                    Reference selRef = null;
+                    // Escape during the pick throws; it is taken as no pick, so only this system is
+                    // skipped.
+                    try
+                    {
+                        selRef = uidoc.Selection.PickObject(ObjectType.Element);
+                    }
+                    catch
+                    {
+                    }
 
                     if (selRef == null)
                     {
@@ -167,6 +177,9 @@ namespace ValroRia
                 // The part order follows the connections outward from the picked element. That
                 // order sets the part numbers p and the "connected part" indices.
                 List<Element> elements = OrderedList(d.elements, firstElement);
+                // Family instances that are not mechanical fittings are not written as parts, so
+                // they are left out, and each part's index here stays its part number p - 1.
+                elements.RemoveAll(a => a is FamilyInstance && !((a as FamilyInstance).MEPModel is MechanicalFitting));
 
                 bar.SetMax(elements.Count());
 
@@ -188,21 +201,23 @@ namespace ValroRia
                 output += Attributes.ToNumber("Lokace Z", "Systém");
                 output += Attributes.PlusNewLine(Math.Round(Attributes.GetLocation0(firstElement).Z, 5));
                 output += Attributes.ToNumber("Úhel - natočení vůči BasisX", "Systém");
-                // The picked element must be an MEPCurve, or the cast gives null. The connector
-                // used is the one nearest the element's location point. Its BasisZ angle from X
-                // about Z is in [0, 2π). Subtracting π and converting gives degrees in [-180,
-                // 180). For example, an angle of π is written as 0.
-                output += Attributes.PlusNewLine(((((firstElement as MEPCurve).ConnectorManager.Connectors.Cast<Connector>().OrderBy(a => a.Origin.DistanceTo(Attributes.GetLocation0(firstElement)))).FirstOrDefault().CoordinateSystem.BasisZ.AngleOnPlaneTo(XYZ.BasisX, XYZ.BasisZ) - Math.PI) * 180) / Math.PI);
+                // The picked element is a duct or a fitting, whose connectors are on its MEPModel.
+                // The connector used is the one nearest the element's location point. Its BasisZ
+                // angle from X about Z is in [0, 2π). Subtracting π and converting gives degrees in
+                // [-180, 180). For example, an angle of π is written as 0.
+                ConnectorManager firstConnectors = firstElement is MEPCurve ? (firstElement as MEPCurve).ConnectorManager : (firstElement as FamilyInstance).MEPModel.ConnectorManager;
+                output += Attributes.PlusNewLine((((firstConnectors.Connectors.Cast<Connector>().OrderBy(a => a.Origin.DistanceTo(Attributes.GetLocation0(firstElement)))).FirstOrDefault().CoordinateSystem.BasisZ.AngleOnPlaneTo(XYZ.BasisX, XYZ.BasisZ) - Math.PI) * 180) / Math.PI);
                 output += Attributes.ToNumber("Úhel - natočení vůči BasisZ", "Systém");
                 // This angle is measured from the connector's BasisZ to Z, about the Y axis, and
                 // written in degrees.
-                output += Attributes.PlusNewLine(((((firstElement as MEPCurve).ConnectorManager.Connectors.Cast<Connector>().OrderBy(a => a.Origin.DistanceTo(Attributes.GetLocation0(firstElement)))).FirstOrDefault().CoordinateSystem.BasisZ.AngleOnPlaneTo(XYZ.BasisZ, XYZ.BasisY)) * 180) / Math.PI);
+                output += Attributes.PlusNewLine((((firstConnectors.Connectors.Cast<Connector>().OrderBy(a => a.Origin.DistanceTo(Attributes.GetLocation0(firstElement)))).FirstOrDefault().CoordinateSystem.BasisZ.AngleOnPlaneTo(XYZ.BasisZ, XYZ.BasisY)) * 180) / Math.PI);
                 output += Attributes.ToNumber("Tlak", "Systém");
                 output += Attributes.PlusNewLine("1");
                 output += Attributes.ToNumber("Přívod", "Obecné");
-                // Flow is taken from the picked element and multiplied by the same 304.8 factor
-                // that is used for the lengths.
-                output += Attributes.PlusNewLine(firstElement.get_Parameter(BuiltInParameter.RBS_DUCT_FLOW_PARAM).AsDouble() * 304.8);
+                // Flow is taken from the picked element, or from its first connector where it has
+                // no flow parameter, and written in L/s, as Distribution is: 1 ft³/s is
+                // 28.316846592 L/s.
+                output += Attributes.PlusNewLine((firstElement.get_Parameter(BuiltInParameter.RBS_DUCT_FLOW_PARAM)?.AsDouble() ?? firstConnectors.Connectors.Cast<Connector>().OrderBy(a => a.Id).First().Flow) * 28.316846592);
 
                 output += Attributes.PlusNewLine(Attributes.PlusNewLine(""));
 
@@ -286,11 +301,11 @@ namespace ValroRia
                             output += Attributes.PlusNewLine(Convert.ToInt32(d0.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH).AsDouble() * 304.8));
 
                             output += Attributes.ToNumber("Přívod", "Obecné");
-                            output += Attributes.PlusNewLine(ductConnectors[0].Flow * 304.8);
+                            output += Attributes.PlusNewLine(ductConnectors[0].Flow * 28.316846592);
 
 
                             output += Attributes.ToNumber("Odvod", "Obecné");
-                            output += Attributes.PlusNewLine(ductConnectors[1].Flow * 304.8);
+                            output += Attributes.PlusNewLine(ductConnectors[1].Flow * 28.316846592);
 
                             output += Attributes.ToNumber("Distribuce", "Obecné");
                             // The "Distribution" value is the shared parameter's display string
@@ -325,11 +340,16 @@ namespace ValroRia
                                 FamilyInstance vo = voids2.FirstOrDefault(a => a.Host.Id.IntegerValue == d0.Id.IntegerValue);
                                 output += Attributes.ToNumber("Vybrání", "Obecné");
                                 output += Attributes.PlusNewLine("true");
-                                output += Attributes.ToNumber("Vybrání - odsazení", "Obecné");
                                 // Only a user-defined "Void Offset" parameter is read, which means
                                 // one whose BuiltInParameter is INVALID. Built-in parameters with
-                                // the same display name are skipped.
-                                output += Attributes.PlusNewLine(vo.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset").FirstOrDefault((a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8);
+                                // the same display name are skipped. A void without one has no
+                                // offset to write.
+                                Parameter voidOffset = vo.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset").FirstOrDefault((a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID));
+                                if (voidOffset != null)
+                                {
+                                    output += Attributes.ToNumber("Vybrání - odsazení", "Obecné");
+                                    output += Attributes.PlusNewLine(voidOffset.AsDouble() * 304.8);
+                                }
                                 output += Attributes.ToNumber("Vybrání - úhel", "Obecné");
                                 Transform trans = vo.GetTransform();
                                 double dx = 0.0;
@@ -779,14 +799,20 @@ namespace ValroRia
                                         double angleTest2 = Math.Abs(v0.AngleOnPlaneTo(vc, bZ));
 
 
-                                        // The first duct for which any difference exceeds 0.2 rad
-                                        // (about 11.5°) is taken as the host. A host duct has to
-                                        // be found, because hostDuct is used without a null check
+                                        // The first duct for which every difference exceeds 0.2 rad
+                                        // (about 11.5°), so one not in line with the tap, is taken
+                                        // as the host. Where none is, as for a tap whose direction
+                                        // has no part on the XY plane, the first duct stays the
+                                        // host, because hostDuct is used without a null check
                                         // below.
-                                        if (angleTest0 > 0.2 || angleTest > 0.2 || angleTest2 > 0.2)
+                                        if (angleTest0 > 0.2 && angleTest > 0.2 && angleTest2 > 0.2)
                                         {
                                             hostDuct = dc;
                                             break;
+                                        }
+                                        if (hostDuct == null)
+                                        {
+                                            hostDuct = dc;
                                         }
 
 
@@ -883,7 +909,7 @@ namespace ValroRia
                         output += Attributes.ToNumber("Přívod", "Obecné");
 
                         
-                        output += Attributes.PlusNewLine((fitConnectors[0]).Flow * 304.8);
+                        output += Attributes.PlusNewLine((fitConnectors[0]).Flow * 28.316846592);
                         output += Attributes.ToNumber("Odvod", "Obecné");
                         // Outflow is the sum of the flows of every connector after the first.
                         // Distribution is the first connector's flow minus that sum. For example,
@@ -896,10 +922,10 @@ namespace ValroRia
                                 f0 += fitConnectors[x].Flow;
                             }
                         }
-                        output += Attributes.PlusNewLine(f0 * 304.8);
+                        output += Attributes.PlusNewLine(f0 * 28.316846592);
 
                         output += Attributes.ToNumber("Distribuce", "Obecné");
-                        output += Attributes.PlusNewLine(((fitConnectors[0].Flow) - f0) * 304.8);
+                        output += Attributes.PlusNewLine(((fitConnectors[0].Flow) - f0) * 28.316846592);
 
 
                         int t = 1;
@@ -1005,18 +1031,18 @@ namespace ValroRia
             {
                 path = ModelPathUtils.ConvertModelPathToUserVisiblePath(filedialog.GetSelectedModelPath());
 
-                // The plain text goes to a "_preEncrypted" sibling first. The encrypted file is
-                // then written to the chosen path, and the plain copy is deleted. Failure to
-                // delete it is ignored.
-                using (StreamWriter sw = new StreamWriter(File.Create(path.Replace(".txt", "_preEncrypted.txt"))))
+                // The plain text goes to a "_preEncrypted" sibling first, named from the chosen
+                // path without its extension, so it is never the chosen file itself. The encrypted
+                // file is then written to the chosen path, and the plain copy is deleted. Failure
+                // to delete it is ignored.
+                string pathPreEnc = Path.ChangeExtension(path, null) + "_preEncrypted.txt";
+                using (StreamWriter sw = new StreamWriter(File.Create(pathPreEnc)))
                 {
                     sw.Write(output);
                     sw.Close();
                 }
 
-                string pathPreEnc = path.Replace(".txt", "_preEncrypted.txt");
-
-                Crypting.EncryptFile(pathPreEnc, pathPreEnc.Replace("_preEncrypted.txt", ".txt"), "Crypting");
+                Crypting.EncryptFile(pathPreEnc, path, "Crypting");
 
                 MessageBox.Show(Attributes.FromDictionary("L22"), Attributes.FromDictionary("L1"), MessageBoxButton.OK, MessageBoxImage.Information);
                 try
@@ -1334,40 +1360,47 @@ namespace ValroRia
             string path = "C:\\ProgramData\\Autodesk\\ApplicationPlugins\\ValroRia\\Ixvelix_SharedParameters.txt";
 
             app.SharedParametersFilename = path;
-            DefinitionFile sharedParameterFile = app.OpenSharedParameterFile();
-            DefinitionGroup group0 = sharedParameterFile.Groups.FirstOrDefault();
             bool alright = true;
-
-            foreach (ExternalDefinition def in group0.Definitions)
+            // The finally puts the setting back even when the file is missing or a binding throws.
+            try
             {
-                if (def.Name.Contains("Distribution")){
-                    Binding binding = app.Create.NewInstanceBinding(airCats);
-                    // Insert returns false when the definition is already bound.
-                    if (!new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(def, binding, group))
-                    {
-                        alright = false;
-                    }
-                    else
-                    {
-                        alright = true;
-                    }
+                DefinitionFile sharedParameterFile = app.OpenSharedParameterFile();
+                DefinitionGroup group0 = sharedParameterFile.Groups.FirstOrDefault();
 
-                }
-                else
+                foreach (ExternalDefinition def in group0.Definitions)
                 {
-                    Binding binding = app.Create.NewInstanceBinding(instCats);
-                    if (!new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(def, binding, group))
-                    {
-                        alright = false;
+                    if (def.Name.Contains("Distribution")){
+                        Binding binding = app.Create.NewInstanceBinding(airCats);
+                        // Insert returns false when the definition is already bound.
+                        if (!new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(def, binding, group))
+                        {
+                            alright = false;
+                        }
+                        else
+                        {
+                            alright = true;
+                        }
+
                     }
                     else
                     {
-                        alright = true;
+                        Binding binding = app.Create.NewInstanceBinding(instCats);
+                        if (!new UIApplication(app).ActiveUIDocument.Document.ParameterBindings.Insert(def, binding, group))
+                        {
+                            alright = false;
+                        }
+                        else
+                        {
+                            alright = true;
+                        }
                     }
-                }
 
+                }
             }
-            app.SharedParametersFilename = currentPath;
+            finally
+            {
+                app.SharedParametersFilename = currentPath;
+            }
             return alright;
         }
     }

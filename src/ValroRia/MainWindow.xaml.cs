@@ -206,7 +206,7 @@ namespace ValroRia
 					if (chB_Pomer.IsChecked == true)
 					{
 						// In percent mode the offset is capped at 100, the full preview diameter.
-						if (int.Parse(textbox1.Text) > 100)
+						if (textbox1.Text.TryParseUniversal() > 100)
 						{
 							textbox1.Text = "100";
 							textbox1.CaretIndex = textbox1.Text.Count();
@@ -491,6 +491,8 @@ namespace ValroRia
 					List<Element> elementiKeOznaceni = new List<Element>();
 
 					List<Duct> allDucts = new FilteredElementCollector(uidoc.Document).OfClass(typeof(Duct)).Cast<Duct>().ToList();
+					// Ducts in no system are dropped too, as they belong to none of the systems below.
+					allDucts.RemoveAll(a => a.MEPSystem == null);
 					List<FamilyInstance> allFI = new FilteredElementCollector(uidoc.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
 					allFI = allFI.FindAll(a => a.Category.Id.IntegerValue == (int)BuiltInCategory.OST_DuctFitting || a.Category.Id.IntegerValue == (int)BuiltInCategory.OST_DuctAccessory);
 					// Fittings whose first connector has no system are dropped here, so the system
@@ -719,7 +721,7 @@ namespace ValroRia
 				{
 					label_Odsazeni.Content = (label_Odsazeni.Content as string).Replace("mm", "inch");
 					tBox_Vyska.Text = ValueIfFromImperialToMetric(tBox_Vyska.Text);
-					tBox_Vyska.Text = ConvertMetricToImperial(Convert.ToDouble(tBox_Vyska.Text));
+					tBox_Vyska.Text = ConvertMetricToImperial(tBox_Vyska.Text.TryParseUniversal());
 				}
 			}
 
@@ -732,13 +734,14 @@ namespace ValroRia
 			{
 				lbl1.Content = (lbl1.Content as string).Replace("mm", "inch");
 				tBox_PrumerNahled.Text = ValueIfFromImperialToMetric(tBox_PrumerNahled.Text);
-				tBox_PrumerNahled.Text = ConvertMetricToImperial(Convert.ToDouble(tBox_PrumerNahled.Text));
+				tBox_PrumerNahled.Text = ConvertMetricToImperial(tBox_PrumerNahled.Text.TryParseUniversal());
 			}
 		}
 
 		/// <summary>
 		/// Parses text such as "3' 6 1/2\"" as 3 ft, 6 in and 1/2 in, which makes 42.5 in: 1.0795
-		/// m, or 3.5417 ft with tofeet. Text with no foot mark, inch mark or slash yields 0.
+		/// m, or 3.5417 ft with tofeet; "3'" alone is 3 ft. Text with no foot mark, inch mark or
+		/// slash yields 0, and so does text that cannot be read.
 		/// </summary>
 		private static double ConvertImperialToMetric(string input, bool tofeet = false)
 		{
@@ -774,7 +777,7 @@ namespace ValroRia
 				double inches = 0;
 				double fractionalInches = 0;
 
-				if (inchesPart != null)
+				if (!String.IsNullOrEmpty(inchesPart))
 				{
 					string[] inchesWithFraction = inchesPart.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -815,7 +818,7 @@ namespace ValroRia
 					return valueInMetric;
 				}
 			}
-			catch (Exception) { return 0.25; }
+			catch (Exception) { return 0; }
 		}
 	}
 }

@@ -44,6 +44,17 @@ namespace ValroRia.Tests
             m.Edit(() => vo.LookupParameter("Void Offset").Set(duct.Diameter / 2 + 0.01));
             Assert.Equal("7" + NL, duct.GetTvar(new List<FamilyInstance> { vo }));
             Assert.Equal("6" + NL, m.Duct(new XYZ(0, 5, 0), new XYZ(10, 5, 0), true).GetTvar(new List<FamilyInstance> { vo }));
+
+            // A Void from a family without the "Void Offset" parameter: its offset is unknown.
+            Duct other = m.Duct(new XYZ(0, 10, 0), new XYZ(10, 10, 0));
+            PlanarFace otherFace = other.get_Geometry(new Options()).OfType<Solid>().First().Faces.OfType<PlanarFace>().First();
+            FamilyInstance bare = m.Edit(() =>
+            {
+                FamilySymbol symbol = new FamilySymbol(m.Document, "Void", BuiltInCategory.OST_GenericModel, PartType.Undefined);
+                symbol.Activate();
+                return m.Document.Create.NewFamilyInstance(otherFace, otherFace.Origin, XYZ.BasisY, symbol);
+            });
+            Assert.Equal("7" + NL, other.GetTvar(new List<FamilyInstance> { bare }));
         }
 
         [Fact]

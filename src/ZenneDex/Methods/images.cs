@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -15,14 +16,25 @@ namespace ZenneDex.Methods
     /// </summary>
     public static class Images
     {
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// return the BitmapSource icon from the selected Bitmap
         /// </summary>
         public static BitmapSource Bitmap2BitmapSource(System.Drawing.Bitmap bitmap, int size)
         {
             
-           // The HBITMAP from GetHbitmap is not released here.
-           return Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(size, size));
+           // The BitmapSource holds its own copy, so the HBITMAP from GetHbitmap is released.
+           IntPtr hBitmap = bitmap.GetHbitmap();
+           try
+           {
+               return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(size, size));
+           }
+           finally
+           {
+               DeleteObject(hBitmap);
+           }
         }
 
         /// <summary>
