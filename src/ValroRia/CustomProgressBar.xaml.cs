@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace ValroRia
 {
     /// <summary>
-    /// Interaction logic for blank.xaml
+    /// Interaction logic for CustomProgressBar.xaml
     /// </summary>
     public partial class CustomProgressBar : Window
     {
