@@ -30,8 +30,8 @@ namespace ValroRia
                         CategorySet catSet = new CategorySet();
                         // First() throws if the category is absent; the outer catch then reports
                         // the command as failed.
-                        Category cat = doc.Settings.Categories.Cast<Category>().ToList().Where(x => x.Id.IntegerValue == -2008000).First();
-                        Category cat1 = doc.Settings.Categories.Cast<Category>().ToList().Where(x => x.Id.IntegerValue == -2008010).First();
+                        Category cat = doc.Settings.Categories.Cast<Category>().ToList().Where(x => x.Id.IntegerValue == (int)BuiltInCategory.OST_DuctCurves).First();
+                        Category cat1 = doc.Settings.Categories.Cast<Category>().ToList().Where(x => x.Id.IntegerValue == (int)BuiltInCategory.OST_DuctFitting).First();
                         catSet.Insert(cat);
                         catSet.Insert(cat1);
                         // A binding error is shown to the user, but the transaction is still
@@ -72,7 +72,7 @@ namespace ValroRia
             CategorySet currentCategoriesFabPart = new CategorySet();
             foreach (Category c in cats)
             {
-                if (c.Id.IntegerValue == -2008000 && c.AllowsBoundParameters == true)
+                if (c.Id.IntegerValue == (int)BuiltInCategory.OST_DuctCurves && c.AllowsBoundParameters == true)
                 {
                     currentCategoriesFabPart.Insert(c);
                 }

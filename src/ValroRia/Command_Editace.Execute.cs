@@ -24,8 +24,8 @@ namespace ValroRia
             Autodesk.Revit.ApplicationServices.Application application = uiApp.Application;
             Document document = uiDoc.Document;
             // Command0 is run before any transaction is opened here.
-            Command0 motherInLaws = new Command0();
-            motherInLaws.Execute(uiApp);
+            Command0 command0 = new Command0();
+            command0.Execute(uiApp);
             #region deleting old voids
             // Any failure of HideElements is swallowed so that the unhosted voids below are still
             // deleted in the same transaction.
@@ -78,7 +78,7 @@ namespace ValroRia
             // taken before the dialog opens and before anything is deleted.
             List<FamilyInstance> tvarovkyList = (from FamilyInstance a in new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)) select a).ToList().FindAll(delegate (FamilyInstance a)
             {
-                return a.Category.Id.IntegerValue == -2008010L || a.Category.Id.IntegerValue == -2008016L;
+                return a.Category.Id.IntegerValue == (int)BuiltInCategory.OST_DuctFitting || a.Category.Id.IntegerValue == (int)BuiltInCategory.OST_DuctAccessory;
             });
             List<FamilyInstance> VoidList = (from FamilyInstance a in new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)) select a).ToList().FindAll(delegate (FamilyInstance a)
             {
@@ -118,7 +118,7 @@ namespace ValroRia
                         List<Element> tobedeleted = new List<Element>();
                         foreach (FamilyInstance fam in VoidList.FindAll(delegate (FamilyInstance a) { return a != null; }).FindAll(delegate (FamilyInstance a) { return a.Host != null; }))
                         {
-                            if ((from a in (from Element a in selected select a).ToList().FindAll(delegate (Element a) { return a is Duct; }) select a.Id.IntegerValue).Contains(fam.Host.Id.IntegerValue))
+                            if ((from a in selected.FindAll(delegate (Element a) { return a is Duct; }) select a.Id.IntegerValue).Contains(fam.Host.Id.IntegerValue))
                             {
                                 tobedeleted.Add(fam);
                             }
@@ -157,15 +157,15 @@ namespace ValroRia
                             customProgressBar.textUpdate(Attributes.FromDictionary("L10"));
                             // The progress maximum counts both ducts and fittings, and each loop
                             // iteration advances it by one.
-                            int maximalprogress = (from a in ducts select a).Count() + (from a in tvarovkyList select a).Count();
+                            int maximalprogress = ducts.Count + tvarovkyList.Count;
                             customProgressBar.SetMax(maximalprogress);
                             foreach (Duct duct in ducts)
                             {
                                 // A duct counts as round when its first connector is round.
-                                if ((from a in (from a in duct.ConnectorManager.Connectors.Cast<Connector>() select a) select a).First().Shape == ConnectorProfileType.Round)
+                                if (duct.ConnectorManager.Connectors.Cast<Connector>().First().Shape == ConnectorProfileType.Round)
                                 {
                                     XYZ ductOrigin = ((Line)((LocationCurve)duct.Location).Curve).Origin;
-                                    List<PlanarFace> blah = new List<PlanarFace>();
+                                    List<PlanarFace> planarFaces = new List<PlanarFace>();
                                     Options options = new Options();
                                     options.ComputeReferences = true;
                                     GeometryElement theSolids = duct.get_Geometry(options);
@@ -173,44 +173,44 @@ namespace ValroRia
                                     {
                                         Solid solid = gObj as Solid;
                                         if (solid == null) continue;
-                                        foreach (PlanarFace face in from f in solid.Faces.OfType<PlanarFace>() select f)
+                                        foreach (PlanarFace face in solid.Faces.OfType<PlanarFace>())
                                         {
-                                            blah.Add(face);
+                                            planarFaces.Add(face);
                                         }
                                     }
-                                    double radis = duct.Diameter / 2;
-                                    double area = Math.PI * Math.Pow(radis, 2);
-                                    PlanarFace facee = null;
+                                    double radius = duct.Diameter / 2;
+                                    double area = Math.PI * Math.Pow(radius, 2);
+                                    PlanarFace endFace = null;
                                     // The round end face of the duct is the planar face whose area
                                     // is within 0.01 square feet of πr². For a 1 ft diameter that
                                     // target is about 0.785.
-                                    if ((from PlanarFace a in blah.FindAll(delegate (PlanarFace a) { return Math.Abs(a.Area - area) <= 0.01; }) select a).Count() == 0)
+                                    if (planarFaces.FindAll(delegate (PlanarFace a) { return Math.Abs(a.Area - area) <= 0.01; }).Count == 0)
                                     {
                                         // When no face matches, faces are ordered by the signed
                                         // difference from the target area. The smallest face
                                         // therefore comes first, not the nearest in size.
-                                        facee = (from PlanarFace a in blah orderby a.Area - area ascending select a).FirstOrDefault();
+                                        endFace = (from PlanarFace a in planarFaces orderby a.Area - area ascending select a).FirstOrDefault();
                                     }
                                     else
                                     {
-                                        blah = blah.FindAll(delegate (PlanarFace a) { return Math.Abs(a.Area - area) <= 0.01; });
+                                        planarFaces = planarFaces.FindAll(delegate (PlanarFace a) { return Math.Abs(a.Area - area) <= 0.01; });
                                         // Among the matching faces, the one nearest the curve's
                                         // Origin is taken, which ties the void to the same end of
                                         // every duct.
-                                        blah = (from PlanarFace a in blah orderby a.Origin.DistanceTo(ductOrigin) ascending select a).ToList();
-                                        facee = (from PlanarFace a in blah select a).FirstOrDefault();
+                                        planarFaces = (from PlanarFace a in planarFaces orderby a.Origin.DistanceTo(ductOrigin) ascending select a).ToList();
+                                        endFace = planarFaces.FirstOrDefault();
                                     }
-                                    if (facee != null)
+                                    if (endFace != null)
                                     {
-                                        BoundingBoxUV boundingBoxUV = facee.GetBoundingBox();
+                                        BoundingBoxUV boundingBoxUV = endFace.GetBoundingBox();
                                         // The midpoint of the UV bounding box is the centre of the
                                         // round face, where the void is placed.
                                         UV uv = (boundingBoxUV.Max + boundingBoxUV.Min) / 2;
-                                        XYZ xyz = facee.Evaluate(uv);
-                                        XYZ TheVector = GetZvector(document, duct, facee);
+                                        XYZ xyz = endFace.Evaluate(uv);
+                                        XYZ zVector = GetZvector(document, duct, endFace);
                                         // When GetZvector returns null, this duct gets no void and
                                         // the loop moves on without advancing the progress bar.
-                                        if (TheVector == null) continue;
+                                        if (zVector == null) continue;
                                         if (duct.Diameter != 0)
                                         {
                                             FamilyInstance familyInstance = null;
@@ -220,11 +220,11 @@ namespace ValroRia
                                             // caught.
                                             try
                                             {
-                                                familyInstance = document.Create.NewFamilyInstance(facee, xyz, TheVector, voidSymbol);
+                                                familyInstance = document.Create.NewFamilyInstance(endFace, xyz, zVector, voidSymbol);
                                             }
                                             catch
                                             {
-                                                familyInstance = document.Create.NewFamilyInstance(facee, xyz, XYZ.BasisY, voidSymbol);
+                                                familyInstance = document.Create.NewFamilyInstance(endFace, xyz, XYZ.BasisY, voidSymbol);
                                             }
                                             // DEPTH takes the inner diameter and Width takes the
                                             // nominal diameter.
@@ -235,8 +235,8 @@ namespace ValroRia
                                                 // Ratio mode sizes the offset as a percentage of the
                                                 // diameter. For a 0.5 ft diameter and a ratio
                                                 // setting of 20, the value is 0.5 / 100 × 80 = 0.4.
-                                                double tempp = duct.Diameter / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
-                                                (from a in (from Parameter a in familyInstance.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(tempp);
+                                                double voidOffset = duct.Diameter / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
+                                                (from a in (from Parameter a in familyInstance.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(voidOffset);
                                             }
                                             else
                                             {
@@ -247,7 +247,7 @@ namespace ValroRia
                                             // degrees to radians (π/180 per degree) and negated.
                                             // int.Parse throws if the setting is not a whole
                                             // number.
-                                            ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(xyz, facee.FaceNormal), -(0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace)));
+                                            ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(xyz, endFace.FaceNormal), -(0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace)));
                                         }
                                     }
                                 }
@@ -257,7 +257,7 @@ namespace ValroRia
                             {
                                 if (pomer)
                                 {
-                                    List<Connector> connectors = (from Connector a in ((FamilyInstance)Fitting).MEPModel.ConnectorManager.Connectors select a).ToList();
+                                    List<Connector> connectors = (from Connector a in Fitting.MEPModel.ConnectorManager.Connectors select a).ToList();
                                     // Sorting by connector Id keeps connector 0, 1, 2… mapped to
                                     // Void Offset1, 2, 3… on every run.
                                     connectors = connectors.OrderBy(delegate (Connector a) { return a.Id; }).ToList();
@@ -281,7 +281,7 @@ namespace ValroRia
                                         // On a transition whose first connector is rectangular,
                                         // the round sizes move down one slot, so the first offset
                                         // parameter takes the first round connector.
-                                        if (((FamilyInstance)Fitting).MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
+                                        if (Fitting.MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
                                         {
                                             if (connectors[1].Shape == ConnectorProfileType.Round)
                                             {
@@ -293,7 +293,7 @@ namespace ValroRia
                                             // A cap with a rectangular first connector and a round
                                             // second one takes its first offset from the round
                                             // connector.
-                                            if (((FamilyInstance)Fitting).MEPModel.PartType == PartType.Cap && connectors[0].Shape == ConnectorProfileType.Rectangular && connectors[1].Shape == ConnectorProfileType.Round)
+                                            if (Fitting.MEPModel.PartType == PartType.Cap && connectors[0].Shape == ConnectorProfileType.Rectangular && connectors[1].Shape == ConnectorProfileType.Round)
                                             {
                                                 alfa = connectors[1].Radius * 2 / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
                                             }
@@ -305,21 +305,21 @@ namespace ValroRia
                                         // the fitting is silently left unchanged.
                                         try
                                         {
-                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                         }
                                         catch
                                         {
                                         }
                                         try
                                         {
-                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                         }
                                         catch
                                         {
                                         }
                                         try
                                         {
-                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
+                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
                                         }
                                         catch
                                         {
@@ -342,7 +342,7 @@ namespace ValroRia
                                             {
                                                 gamma = connectors[2].Radius * 2 / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
                                             }
-                                            if (((FamilyInstance)Fitting).MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
+                                            if (Fitting.MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
                                             {
                                                 if (connectors[1].Shape == ConnectorProfileType.Round)
                                                 {
@@ -355,7 +355,7 @@ namespace ValroRia
                                             }
                                             try
                                             {
-                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                             }
                                             catch
                                             {
@@ -363,14 +363,14 @@ namespace ValroRia
                                             }
                                             try
                                             {
-                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
+                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
                                             }
                                             catch
                                             {
                                             }
                                             try
                                             {
-                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
+                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
                                             }
                                             catch
                                             {
@@ -378,7 +378,7 @@ namespace ValroRia
                                         }
                                         else
                                         {
-                                            if ((from Connector a in connectors select a).Count() == 4)
+                                            if (connectors.Count == 4)
                                             {
                                                 if (connectors[0].Shape == ConnectorProfileType.Round)
                                                 {
@@ -396,7 +396,7 @@ namespace ValroRia
                                                 {
                                                     delta = connectors[3].Radius * 2 / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
                                                 }
-                                                if (((FamilyInstance)Fitting).MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
+                                                if (Fitting.MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
                                                 {
                                                     if (connectors[1].Shape == ConnectorProfileType.Round)
                                                     {
@@ -413,28 +413,28 @@ namespace ValroRia
                                                 }
                                                 try
                                                 {
-                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                                 }
                                                 catch
                                                 {
                                                 }
                                                 try
                                                 {
-                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
+                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
                                                 }
                                                 catch
                                                 {
                                                 }
                                                 try
                                                 {
-                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
+                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
                                                 }
                                                 catch
                                                 {
                                                 }
                                                 try
                                                 {
-                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(delta);
+                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(delta);
                                                 }
                                                 catch
                                                 {
@@ -442,7 +442,7 @@ namespace ValroRia
                                             }
                                             else
                                             {
-                                                if ((from Connector a in connectors select a).Count() == 5)
+                                                if (connectors.Count == 5)
                                                 {
                                                     if (connectors[0].Shape == ConnectorProfileType.Round)
                                                     {
@@ -466,35 +466,35 @@ namespace ValroRia
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(delta);
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(delta);
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset5"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(zeta);
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset5"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(zeta);
                                                     }
                                                     catch
                                                     {
@@ -506,11 +506,11 @@ namespace ValroRia
                                 }
                                 else
                                 {
-                                    List<Connector> connectors = (from Connector a in ((FamilyInstance)Fitting).MEPModel.ConnectorManager.Connectors select a).ToList();
+                                    List<Connector> connectors = (from Connector a in Fitting.MEPModel.ConnectorManager.Connectors select a).ToList();
                                     connectors = connectors.OrderBy(delegate (Connector a) { return a.Id; }).ToList();
                                     // A rectangular first connector reverses the order, so the
                                     // offsets start from the highest connector Id.
-                                    if ((from Connector a in connectors select a).First().Shape == ConnectorProfileType.Rectangular) connectors = connectors.OrderByDescending(delegate (Connector a) { return a.Id; }).ToList();
+                                    if (connectors.First().Shape == ConnectorProfileType.Rectangular) connectors = connectors.OrderByDescending(delegate (Connector a) { return a.Id; }).ToList();
                                     // Without the ratio, each offset is the connector diameter
                                     // minus the fixed offset in feet. For example, a radius of 0.5
                                     // ft with an offset of 0.1 gives 0.9.
@@ -518,21 +518,21 @@ namespace ValroRia
                                     {
                                         try
                                         {
-                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                         }
                                         catch
                                         {
                                         }
                                         try
                                         {
-                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                         }
                                         catch
                                         {
                                         }
                                         try
                                         {
-                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                         }
                                         catch
                                         {
@@ -544,21 +544,21 @@ namespace ValroRia
                                         {
                                             try
                                             {
-                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                             }
                                             catch
                                             {
                                             }
                                             try
                                             {
-                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                             }
                                             catch
                                             {
                                             }
                                             try
                                             {
-                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                             }
                                             catch
                                             {
@@ -566,32 +566,32 @@ namespace ValroRia
                                         }
                                         else
                                         {
-                                            if ((from Connector a in connectors select a).Count() == 4)
+                                            if (connectors.Count == 4)
                                             {
                                                 try
                                                 {
-                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                 }
                                                 catch
                                                 {
                                                 }
                                                 try
                                                 {
-                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                 }
                                                 catch
                                                 {
                                                 }
                                                 try
                                                 {
-                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                 }
                                                 catch
                                                 {
                                                 }
                                                 try
                                                 {
-                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[3].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[3].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                 }
                                                 catch
                                                 {
@@ -599,39 +599,39 @@ namespace ValroRia
                                             }
                                             else
                                             {
-                                                if ((from Connector a in connectors select a).Count() == 5)
+                                                if (connectors.Count == 5)
                                                 {
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[3].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[3].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset5"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[4].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset5"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[4].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                     }
                                                     catch
                                                     {
@@ -646,14 +646,14 @@ namespace ValroRia
                                 // are skipped by the empty catch.
                                 try
                                 {
-                                    ((Element)Fitting).LookupParameter("Steering Angle").Set(0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace));
+                                    Fitting.LookupParameter("Steering Angle").Set(0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace));
                                 }
                                 catch
                                 {
                                 }
                                 try
                                 {
-                                    ((Element)Fitting).LookupParameter("Steering Angle 4").Set(0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace));
+                                    Fitting.LookupParameter("Steering Angle 4").Set(0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace));
                                 }
                                 catch
                                 {
@@ -678,16 +678,16 @@ namespace ValroRia
                                         // The fitting's faces come from symbol geometry, so each
                                         // point is moved into model space with this transform
                                         // before it is compared with connector origins.
-                                        Transform tSchmaltz = Fitting.GetTotalTransform();
-                                        List<Connector> lcon = (from Connector a in ((FamilyInstance)Fitting).MEPModel.ConnectorManager.Connectors select a).ToList();
+                                        Transform fittingTransform = Fitting.GetTotalTransform();
+                                        List<Connector> lcon = (from Connector a in Fitting.MEPModel.ConnectorManager.Connectors select a).ToList();
                                         lcon = lcon.OrderBy(delegate (Connector a) { return a.Id; }).ToList();
                                         // The largest solid by surface area is taken as the
                                         // fitting body, and its planar faces are the candidates.
-                                        List<PlanarFace> fittingFaces = (from Solid a in (((FamilyInstance)Fitting).get_Geometry(options2).First() as GeometryInstance).SymbolGeometry.OfType<Solid>() orderby a.SurfaceArea descending select a).First().Faces.OfType<PlanarFace>().ToList();
+                                        List<PlanarFace> fittingFaces = (from Solid a in (Fitting.get_Geometry(options2).First() as GeometryInstance).SymbolGeometry.OfType<Solid>() orderby a.SurfaceArea descending select a).First().Faces.OfType<PlanarFace>().ToList();
                                         // The edge used is the first straight edge on the first
                                         // loop of the fitting face nearest connector 0.
-                                        Line lineNoAlpha = (from Edge a in (from EdgeArray a in (from PlanarFace a in fittingFaces orderby tSchmaltz.OfPoint(a.Origin).DistanceTo(lcon[0].Origin) select a).FirstOrDefault().EdgeLoops select a).FirstOrDefault() where a.AsCurve() is Line select a).FirstOrDefault()?.AsCurve() as Line;
-                                        if (lineNoAlpha == null) continue;
+                                        Line symbolEdge = (from Edge a in (from EdgeArray a in (from PlanarFace a in fittingFaces orderby fittingTransform.OfPoint(a.Origin).DistanceTo(lcon[0].Origin) select a).FirstOrDefault().EdgeLoops select a).FirstOrDefault() where a.AsCurve() is Line select a).FirstOrDefault()?.AsCurve() as Line;
+                                        if (symbolEdge == null) continue;
                                         Duct duct = (from Connector a in lcon[0].AllRefs.Cast<Connector>() where a.Owner is Duct select a).First().Owner as Duct;
                                         Line ductLine = ((LocationCurve)duct.Location).Curve as Line;
                                         // When the attached duct's two end points differ in height
@@ -696,15 +696,15 @@ namespace ValroRia
                                         if (Math.Abs(ductLine.Tessellate()[0].Z - ductLine.Tessellate()[1].Z) >= 0.2)
                                         {
                                             lcon = lcon.OrderByDescending(delegate (Connector a) { return a.Id; }).ToList();
-                                            lineNoAlpha = (from Edge a in (from EdgeArray a in (from PlanarFace a in fittingFaces orderby tSchmaltz.OfPoint(a.Origin).DistanceTo(lcon[0].Origin) select a).FirstOrDefault().EdgeLoops select a).FirstOrDefault() where a.AsCurve() is Line select a).FirstOrDefault()?.AsCurve() as Line;
+                                            symbolEdge = (from Edge a in (from EdgeArray a in (from PlanarFace a in fittingFaces orderby fittingTransform.OfPoint(a.Origin).DistanceTo(lcon[0].Origin) select a).FirstOrDefault().EdgeLoops select a).FirstOrDefault() where a.AsCurve() is Line select a).FirstOrDefault()?.AsCurve() as Line;
                                             duct = (from Connector a in lcon[0].AllRefs.Cast<Connector>() where a.Owner is Duct select a).First().Owner as Duct;
                                         }
-                                        if (lineNoAlpha == null) continue;
-                                        XYZ sp = (lineNoAlpha as Curve).GetEndPoint(0);
-                                        XYZ ep = (lineNoAlpha as Curve).GetEndPoint(1);
-                                        sp = tSchmaltz.OfPoint(sp);
-                                        ep = tSchmaltz.OfPoint(ep);
-                                        Line lineSch = Line.CreateBound(sp, ep);
+                                        if (symbolEdge == null) continue;
+                                        XYZ sp = symbolEdge.GetEndPoint(0);
+                                        XYZ ep = symbolEdge.GetEndPoint(1);
+                                        sp = fittingTransform.OfPoint(sp);
+                                        ep = fittingTransform.OfPoint(ep);
+                                        Line fittingEdge = Line.CreateBound(sp, ep);
                                         Solid solidDuct = duct.get_Geometry(options2).OfType<Solid>().OrderByDescending(delegate (Solid a) { return a.SurfaceArea; }).First();
                                         PlanarFace faceDuct = null;
                                         try
@@ -724,27 +724,27 @@ namespace ValroRia
                                                         select ab).ToList().First();
                                         }
 
-                                        Line duce = (from Edge a in (from EdgeArray a in (from EdgeArray a in faceDuct.EdgeLoops select a) select a).FirstOrDefault() where a.AsCurve() is Line select a).FirstOrDefault()?.AsCurve() as Line;
-                                        if (duce == null) continue;
+                                        Line ductEdge = (from Edge a in (from EdgeArray a in faceDuct.EdgeLoops select a).FirstOrDefault() where a.AsCurve() is Line select a).FirstOrDefault()?.AsCurve() as Line;
+                                        if (ductEdge == null) continue;
                                         // An angle near 0, π or 2π within 0.1 rad means the
                                         // fitting edge and the duct edge are parallel. Only when
                                         // none of these holds is the steering angle mirrored to 2π
                                         // minus the setting. For example, 30° becomes 330°.
-                                        bool angleOfLineAndFaceIsTrueA = Math.Abs(Math.Abs(lineSch.Direction.AngleOnPlaneTo(duce.Direction, lcon[0].CoordinateSystem.BasisZ)) - Math.PI) < 0.1;
-                                        bool angleOfLineAndFaceIsTrueB = Math.Abs(Math.Abs(lineSch.Direction.AngleOnPlaneTo(duce.Direction, lcon[0].CoordinateSystem.BasisZ)) - 2*Math.PI) < 0.1;
-                                        bool angleOfLineAndFaceIsTrueC = Math.Abs(Math.Abs(lineSch.Direction.AngleOnPlaneTo(duce.Direction, lcon[0].CoordinateSystem.BasisZ))) < 0.1;
+                                        bool angleOfLineAndFaceIsTrueA = Math.Abs(Math.Abs(fittingEdge.Direction.AngleOnPlaneTo(ductEdge.Direction, lcon[0].CoordinateSystem.BasisZ)) - Math.PI) < 0.1;
+                                        bool angleOfLineAndFaceIsTrueB = Math.Abs(Math.Abs(fittingEdge.Direction.AngleOnPlaneTo(ductEdge.Direction, lcon[0].CoordinateSystem.BasisZ)) - 2*Math.PI) < 0.1;
+                                        bool angleOfLineAndFaceIsTrueC = Math.Abs(Math.Abs(fittingEdge.Direction.AngleOnPlaneTo(ductEdge.Direction, lcon[0].CoordinateSystem.BasisZ))) < 0.1;
                                         if (!angleOfLineAndFaceIsTrueA && !angleOfLineAndFaceIsTrueB && !angleOfLineAndFaceIsTrueC)
                                         {
                                             try
                                             {
-                                                ((Element)Fitting).LookupParameter("Steering Angle").Set(2 * Math.PI - 0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace));
+                                                Fitting.LookupParameter("Steering Angle").Set(2 * Math.PI - 0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace));
                                             }
                                             catch
                                             {
                                             }
                                             try
                                             {
-                                                ((Element)Fitting).LookupParameter("Steering Angle 4").Set(2 * Math.PI - 0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace));
+                                                Fitting.LookupParameter("Steering Angle 4").Set(2 * Math.PI - 0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace));
                                             }
                                             catch
                                             {
@@ -766,7 +766,7 @@ namespace ValroRia
                     }
                     else
                     {
-                        if (Properties.Settings.Default.ListElementu != null && (from int a in Properties.Settings.Default.ListElementu select a).Count() != 0 && Properties.Settings.Default.ListElementu != new List<int>())
+                        if (Properties.Settings.Default.ListElementu != null && Properties.Settings.Default.ListElementu.Count != 0 && Properties.Settings.Default.ListElementu != new List<int>())
                         {
                             Transaction transaction = new Transaction(document, Attributes.FromDictionary("L4"));
                             {
@@ -788,10 +788,10 @@ namespace ValroRia
                                     if (element is Duct)
                                     {
                                         Duct duct = element as Duct;
-                                        if ((from a in (from a in duct.ConnectorManager.Connectors.Cast<Connector>() select a) select a).First().Shape == ConnectorProfileType.Round)
+                                        if (duct.ConnectorManager.Connectors.Cast<Connector>().First().Shape == ConnectorProfileType.Round)
                                         {
                                             XYZ ductOrigin = ((Line)((LocationCurve)duct.Location).Curve).Origin;
-                                            List<PlanarFace> blah = new List<PlanarFace>();
+                                            List<PlanarFace> planarFaces = new List<PlanarFace>();
                                             Options options = new Options();
                                             options.ComputeReferences = true;
                                             GeometryElement theSolids = duct.get_Geometry(options);
@@ -799,29 +799,29 @@ namespace ValroRia
                                             {
                                                 Solid solid = gObj as Solid;
                                                 if (solid == null) continue;
-                                                foreach (PlanarFace face in from f in solid.Faces.OfType<PlanarFace>() select f)
+                                                foreach (PlanarFace face in solid.Faces.OfType<PlanarFace>())
                                                 {
-                                                    blah.Add(face);
+                                                    planarFaces.Add(face);
                                                 }
                                             }
-                                            double radis = duct.Diameter / 2;
-                                            double area = Math.PI * Math.Pow(radis, 2);
-                                            PlanarFace facee = null;
-                                            if ((from PlanarFace a in blah.FindAll(delegate (PlanarFace a) { return Math.Abs(a.Area - area) <= 0.01; }) select a).Count() == 0)
+                                            double radius = duct.Diameter / 2;
+                                            double area = Math.PI * Math.Pow(radius, 2);
+                                            PlanarFace endFace = null;
+                                            if (planarFaces.FindAll(delegate (PlanarFace a) { return Math.Abs(a.Area - area) <= 0.01; }).Count == 0)
                                             {
-                                                facee = (from PlanarFace a in blah orderby a.Area - area ascending select a).FirstOrDefault();
+                                                endFace = (from PlanarFace a in planarFaces orderby a.Area - area ascending select a).FirstOrDefault();
                                             }
                                             else
                                             {
-                                                blah = blah.FindAll(delegate (PlanarFace a) { return Math.Abs(a.Area - area) <= 0.01; });
-                                                blah = (from PlanarFace a in blah orderby a.Origin.DistanceTo(ductOrigin) ascending select a).ToList();
-                                                facee = (from PlanarFace a in blah select a).FirstOrDefault();
+                                                planarFaces = planarFaces.FindAll(delegate (PlanarFace a) { return Math.Abs(a.Area - area) <= 0.01; });
+                                                planarFaces = (from PlanarFace a in planarFaces orderby a.Origin.DistanceTo(ductOrigin) ascending select a).ToList();
+                                                endFace = planarFaces.FirstOrDefault();
                                             }
-                                            if (facee != null)
+                                            if (endFace != null)
                                             {
-                                                BoundingBoxUV boundingBoxUV = facee.GetBoundingBox();
+                                                BoundingBoxUV boundingBoxUV = endFace.GetBoundingBox();
                                                 UV uv = (boundingBoxUV.Max + boundingBoxUV.Min) / 2;
-                                                XYZ xyz = facee.Evaluate(uv);
+                                                XYZ xyz = endFace.Evaluate(uv);
                                                 // In selection mode the void is placed with the Z
                                                 // axis as reference direction. GetZvector is not
                                                 // used in this mode.
@@ -831,24 +831,24 @@ namespace ValroRia
                                                     FamilyInstance familyInstance = null;
                                                     try
                                                     {
-                                                        familyInstance = document.Create.NewFamilyInstance(facee, xyz, normal, voidSymbol);
+                                                        familyInstance = document.Create.NewFamilyInstance(endFace, xyz, normal, voidSymbol);
                                                     }
                                                     catch
                                                     {
-                                                        familyInstance = document.Create.NewFamilyInstance(facee, xyz, XYZ.BasisY, voidSymbol);
+                                                        familyInstance = document.Create.NewFamilyInstance(endFace, xyz, XYZ.BasisY, voidSymbol);
                                                     }
                                                     familyInstance.LookupParameter("DEPTH").Set(duct.get_Parameter(BuiltInParameter.RBS_PIPE_INNER_DIAM_PARAM).AsDouble());
                                                     familyInstance.LookupParameter("Width").Set(duct.Diameter);
                                                     if (Properties.Settings.Default.Pomer)
                                                     {
-                                                        double tempp = duct.Diameter / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
-                                                        (from a in (from Parameter a in familyInstance.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(tempp);
+                                                        double voidOffset = duct.Diameter / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
+                                                        (from a in (from Parameter a in familyInstance.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(voidOffset);
                                                     }
                                                     else
                                                     {
                                                         (from a in (from Parameter a in familyInstance.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(duct.Diameter - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                     }
-                                                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(xyz, facee.FaceNormal), -(0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace)));
+                                                    ElementTransformUtils.RotateElement(document, familyInstance.Id, Line.CreateUnbound(xyz, endFace.FaceNormal), -(0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace)));
                                                 }
                                             }
                                             else
@@ -866,7 +866,7 @@ namespace ValroRia
                                         {
                                             if (pomer)
                                             {
-                                                List<Connector> connectors = (from Connector a in ((FamilyInstance)Fitting).MEPModel.ConnectorManager.Connectors select a).ToList();
+                                                List<Connector> connectors = (from Connector a in Fitting.MEPModel.ConnectorManager.Connectors select a).ToList();
                                                 connectors = connectors.OrderBy(delegate (Connector a) { return a.Id; }).ToList();
                                                 double alfa = 10d / 305d;
                                                 double beta = 10d / 305d;
@@ -883,7 +883,7 @@ namespace ValroRia
                                                     {
                                                         beta = connectors[1].Radius * 2 / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
                                                     }
-                                                    if (((FamilyInstance)Fitting).MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
+                                                    if (Fitting.MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
                                                     {
                                                         if (connectors[1].Shape == ConnectorProfileType.Round)
                                                         {
@@ -892,28 +892,28 @@ namespace ValroRia
                                                     }
                                                     else
                                                     {
-                                                        if (((FamilyInstance)Fitting).MEPModel.PartType == PartType.Cap && connectors[0].Shape == ConnectorProfileType.Rectangular && connectors[1].Shape == ConnectorProfileType.Round)
+                                                        if (Fitting.MEPModel.PartType == PartType.Cap && connectors[0].Shape == ConnectorProfileType.Rectangular && connectors[1].Shape == ConnectorProfileType.Round)
                                                         {
                                                             alfa = connectors[1].Radius * 2 / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
                                                         }
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
                                                     }
                                                     catch
                                                     {
@@ -936,7 +936,7 @@ namespace ValroRia
                                                         {
                                                             gamma = connectors[2].Radius * 2 / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
                                                         }
-                                                        if (((FamilyInstance)Fitting).MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
+                                                        if (Fitting.MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
                                                         {
                                                             if (connectors[1].Shape == ConnectorProfileType.Round)
                                                             {
@@ -949,7 +949,7 @@ namespace ValroRia
                                                         }
                                                         try
                                                         {
-                                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                                         }
                                                         catch
                                                         {
@@ -957,14 +957,14 @@ namespace ValroRia
                                                         }
                                                         try
                                                         {
-                                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
+                                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
+                                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
                                                         }
                                                         catch
                                                         {
@@ -972,7 +972,7 @@ namespace ValroRia
                                                     }
                                                     else
                                                     {
-                                                        if ((from Connector a in connectors select a).Count() == 4)
+                                                        if (connectors.Count == 4)
                                                         {
                                                             if (connectors[0].Shape == ConnectorProfileType.Round)
                                                             {
@@ -990,7 +990,7 @@ namespace ValroRia
                                                             {
                                                                 delta = connectors[3].Radius * 2 / 100 * (100 - ZenneDex.Methods.CCMath.TryParseUniversal(Properties.Settings.Default.odsazeniPomer));
                                                             }
-                                                            if (((FamilyInstance)Fitting).MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
+                                                            if (Fitting.MEPModel.PartType == PartType.Transition && connectors[0].Shape == ConnectorProfileType.Rectangular)
                                                             {
                                                                 if (connectors[1].Shape == ConnectorProfileType.Round)
                                                                 {
@@ -1007,28 +1007,28 @@ namespace ValroRia
                                                             }
                                                             try
                                                             {
-                                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             try
                                                             {
-                                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
+                                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             try
                                                             {
-                                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
+                                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             try
                                                             {
-                                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(delta);
+                                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(delta);
                                                             }
                                                             catch
                                                             {
@@ -1036,7 +1036,7 @@ namespace ValroRia
                                                         }
                                                         else
                                                         {
-                                                            if ((from Connector a in connectors select a).Count() == 5)
+                                                            if (connectors.Count == 5)
                                                             {
 
                                                                 if (connectors[0].Shape == ConnectorProfileType.Round)
@@ -1061,35 +1061,35 @@ namespace ValroRia
                                                                 }
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(alfa);
                                                                 }
                                                                 catch
                                                                 {
                                                                 }
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(beta);
                                                                 }
                                                                 catch
                                                                 {
                                                                 }
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(gamma);
                                                                 }
                                                                 catch
                                                                 {
                                                                 }
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(delta);
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(delta);
                                                                 }
                                                                 catch
                                                                 {
                                                                 }
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset5"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(zeta);
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset5"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(zeta);
                                                                 }
                                                                 catch
                                                                 {
@@ -1101,17 +1101,17 @@ namespace ValroRia
                                             }
                                             else
                                             {
-                                                List<Connector> connectors = (from Connector a in ((FamilyInstance)Fitting).MEPModel.ConnectorManager.Connectors select a).ToList();
+                                                List<Connector> connectors = (from Connector a in Fitting.MEPModel.ConnectorManager.Connectors select a).ToList();
                                                 connectors = connectors.OrderBy(delegate (Connector a) { return a.Id; }).ToList();
                                                 // Without the ratio, as in whole-model mode, a
                                                 // rectangular first connector reverses the order, so
                                                 // the offsets start from the highest connector Id.
-                                                if ((from Connector a in connectors select a).First().Shape == ConnectorProfileType.Rectangular) connectors = connectors.OrderByDescending(delegate (Connector a) { return a.Id; }).ToList();
+                                                if (connectors.First().Shape == ConnectorProfileType.Rectangular) connectors = connectors.OrderByDescending(delegate (Connector a) { return a.Id; }).ToList();
                                                 if (connectors.Count == 2)
                                                 {
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                     }
                                                     catch
                                                     {
@@ -1119,14 +1119,14 @@ namespace ValroRia
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                     }
                                                     catch
                                                     {
                                                     }
                                                     try
                                                     {
-                                                        (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                        (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                     }
                                                     catch
                                                     {
@@ -1138,7 +1138,7 @@ namespace ValroRia
                                                     {
                                                         try
                                                         {
-                                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                         }
                                                         catch
                                                         {
@@ -1146,14 +1146,14 @@ namespace ValroRia
                                                         }
                                                         try
                                                         {
-                                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                            (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                         }
                                                         catch
                                                         {
@@ -1161,11 +1161,11 @@ namespace ValroRia
                                                     }
                                                     else
                                                     {
-                                                        if ((from Connector a in connectors select a).Count() == 4)
+                                                        if (connectors.Count == 4)
                                                         {
                                                             try
                                                             {
-                                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                             }
                                                             catch
                                                             {
@@ -1173,21 +1173,21 @@ namespace ValroRia
                                                             }
                                                             try
                                                             {
-                                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             try
                                                             {
-                                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             try
                                                             {
-                                                                (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[3].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                                (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[3].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                             }
                                                             catch
                                                             {
@@ -1195,11 +1195,11 @@ namespace ValroRia
                                                         }
                                                         else
                                                         {
-                                                            if ((from Connector a in connectors select a).Count() == 5)
+                                                            if (connectors.Count == 5)
                                                             {
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset1"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors.First().Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                                 }
                                                                 catch
                                                                 {
@@ -1207,28 +1207,28 @@ namespace ValroRia
                                                                 }
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset2"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[1].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                                 }
                                                                 catch
                                                                 {
                                                                 }
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset3"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[2].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                                 }
                                                                 catch
                                                                 {
                                                                 }
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[3].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset4"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[3].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                                 }
                                                                 catch
                                                                 {
                                                                 }
                                                                 try
                                                                 {
-                                                                    (from a in (from Parameter a in ((Element)Fitting).Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset5"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set((double)connectors[4].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
+                                                                    (from a in (from Parameter a in Fitting.Parameters select a).ToList().FindAll(delegate (Parameter a) { return a.Definition.Name == "Void Offset5"; }) where a.Definition is InternalDefinition && (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID select a).FirstOrDefault().Set(connectors[4].Radius * 2 - ZenneDex.Methods.CCMath.TryParseUniversal(odsazeni));
                                                                 }
                                                                 catch
                                                                 {
@@ -1241,14 +1241,14 @@ namespace ValroRia
 
                                             try
                                             {
-                                                ((Element)Fitting).LookupParameter("Steering Angle").Set(0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace));
+                                                Fitting.LookupParameter("Steering Angle").Set(0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace));
                                             }
                                             catch
                                             {
                                             }
                                             try
                                             {
-                                                ((Element)Fitting).LookupParameter("Steering Angle 4").Set(0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace));
+                                                Fitting.LookupParameter("Steering Angle 4").Set(0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace));
                                             }
                                             catch
                                             {
@@ -1270,41 +1270,41 @@ namespace ValroRia
                                     {
                                         try
                                         {
-                                            Transform tSchmaltz = Fitting.GetTotalTransform();
-                                            List<Connector> lcon = (from Connector a in ((FamilyInstance)Fitting).MEPModel.ConnectorManager.Connectors select a).ToList();
+                                            Transform fittingTransform = Fitting.GetTotalTransform();
+                                            List<Connector> lcon = (from Connector a in Fitting.MEPModel.ConnectorManager.Connectors select a).ToList();
                                             lcon = lcon.OrderBy(delegate (Connector a) { return a.Id; }).ToList();
                                             // Unlike the whole-model pass, missing faces or edges
                                             // here throw. The fitting is then reported in the
                                             // summary without a stack trace.
-                                            Line lineNoAlpha = (from Edge a in (from EdgeArray a in (from PlanarFace a in (from Solid a in (((FamilyInstance)Fitting).get_Geometry(options2).First() as GeometryInstance).SymbolGeometry.OfType<Solid>() orderby a.SurfaceArea descending select a).First().Faces.OfType<PlanarFace>() orderby tSchmaltz.OfPoint(a.Origin).DistanceTo(lcon[0].Origin) select a).FirstOrDefault().EdgeLoops select a).FirstOrDefault() where a.AsCurve() is Line select a).First().AsCurve() as Line;
+                                            Line symbolEdge = (from Edge a in (from EdgeArray a in (from PlanarFace a in (from Solid a in (Fitting.get_Geometry(options2).First() as GeometryInstance).SymbolGeometry.OfType<Solid>() orderby a.SurfaceArea descending select a).First().Faces.OfType<PlanarFace>() orderby fittingTransform.OfPoint(a.Origin).DistanceTo(lcon[0].Origin) select a).FirstOrDefault().EdgeLoops select a).FirstOrDefault() where a.AsCurve() is Line select a).First().AsCurve() as Line;
                                             Duct duct = (from Connector a in lcon[0].AllRefs.Cast<Connector>() where a.Owner is Duct select a).First().Owner as Duct;
-                                            XYZ sp = lineNoAlpha.GetEndPoint(0);
-                                            XYZ ep = lineNoAlpha.GetEndPoint(1);
-                                            sp = tSchmaltz.OfPoint(sp);
-                                            ep = tSchmaltz.OfPoint(ep);
-                                            Line lineSch = Line.CreateBound(sp, ep);
+                                            XYZ sp = symbolEdge.GetEndPoint(0);
+                                            XYZ ep = symbolEdge.GetEndPoint(1);
+                                            sp = fittingTransform.OfPoint(sp);
+                                            ep = fittingTransform.OfPoint(ep);
+                                            Line fittingEdge = Line.CreateBound(sp, ep);
                                             Solid solidDuct = duct.get_Geometry(options2).OfType<Solid>().OrderByDescending(delegate (Solid a) { return a.SurfaceArea; }).First();
                                             PlanarFace faceDuct = null;
                                             faceDuct = (from PlanarFace ab in solidDuct.Faces.OfType<PlanarFace>()
                                                         where ab.GraphicsStyleId != null
                                                         select ab).ToList().FindAll(delegate (PlanarFace a) { return Math.Abs(Math.Abs(a.FaceNormal.AngleOnPlaneTo(lcon[0].CoordinateSystem.BasisZ, XYZ.BasisZ)) - Math.PI) < 0.01; }).First();
-                                            Line duce = (from Edge a in (from EdgeArray a in (from EdgeArray a in faceDuct.EdgeLoops select a) select a).FirstOrDefault() where a.AsCurve() is Line select a).FirstOrDefault().AsCurve() as Line;
-                                            if (duce == null) continue;
-                                            bool angleOfLineAndFaceIsTrueA = Math.Abs(Math.Abs(lineSch.Direction.AngleOnPlaneTo(duce.Direction, lcon[0].CoordinateSystem.BasisZ)) - Math.PI) < 0.1;
-                                            bool angleOfLineAndFaceIsTrueB = Math.Abs(Math.Abs(lineSch.Direction.AngleOnPlaneTo(duce.Direction, lcon[0].CoordinateSystem.BasisZ)) - 2*Math.PI) < 0.1;
-                                            bool angleOfLineAndFaceIsTrueC = Math.Abs(Math.Abs(lineSch.Direction.AngleOnPlaneTo(duce.Direction, lcon[0].CoordinateSystem.BasisZ))) < 0.1;
+                                            Line ductEdge = (from Edge a in (from EdgeArray a in faceDuct.EdgeLoops select a).FirstOrDefault() where a.AsCurve() is Line select a).FirstOrDefault().AsCurve() as Line;
+                                            if (ductEdge == null) continue;
+                                            bool angleOfLineAndFaceIsTrueA = Math.Abs(Math.Abs(fittingEdge.Direction.AngleOnPlaneTo(ductEdge.Direction, lcon[0].CoordinateSystem.BasisZ)) - Math.PI) < 0.1;
+                                            bool angleOfLineAndFaceIsTrueB = Math.Abs(Math.Abs(fittingEdge.Direction.AngleOnPlaneTo(ductEdge.Direction, lcon[0].CoordinateSystem.BasisZ)) - 2*Math.PI) < 0.1;
+                                            bool angleOfLineAndFaceIsTrueC = Math.Abs(Math.Abs(fittingEdge.Direction.AngleOnPlaneTo(ductEdge.Direction, lcon[0].CoordinateSystem.BasisZ))) < 0.1;
                                             if (!angleOfLineAndFaceIsTrueA && !angleOfLineAndFaceIsTrueB && !angleOfLineAndFaceIsTrueC)
                                             {
                                                 try
                                                 {
-                                                    ((Element)Fitting).LookupParameter("Steering Angle").Set(2 * Math.PI - 0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace));
+                                                    Fitting.LookupParameter("Steering Angle").Set(2 * Math.PI - 0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace));
                                                 }
                                                 catch
                                                 {
                                                 }
                                                 try
                                                 {
-                                                    ((Element)Fitting).LookupParameter("Steering Angle 4").Set(2 * Math.PI - 0.017453292519943295 * (double)int.Parse(Properties.Settings.Default.rotace));
+                                                    Fitting.LookupParameter("Steering Angle 4").Set(2 * Math.PI - 0.017453292519943295 * int.Parse(Properties.Settings.Default.rotace));
                                                 }
                                                 catch
                                                 {
