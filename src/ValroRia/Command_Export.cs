@@ -127,13 +127,13 @@ namespace ValroRia
             // systems that are actually exported.
             int num = 1;
 
-            foreach (var d in systems)
+            foreach (var system in systems)
             {
                 // The system is shown and selected so the user can see which system they are about
                 // to pick a start element for.
-                uidoc.ShowElements(d.elements.Select(a => a.Id).ToList());
+                uidoc.ShowElements(system.elements.Select(a => a.Id).ToList());
 
-                uidoc.Selection.SetElementIds(d.elements.Select(a => a.Id).ToList());
+                uidoc.Selection.SetElementIds(system.elements.Select(a => a.Id).ToList());
 
                 uidoc.RefreshActiveView();
 
@@ -172,11 +172,11 @@ namespace ValroRia
 
                 CustomProgressBar bar = new CustomProgressBar();
                 bar.Show();
-                bar.textUpdate(Attributes.FromDictionary("L19") +" " + doc.GetElement(new ElementId(d.systemId)).Name);
+                bar.textUpdate(Attributes.FromDictionary("L19") +" " + doc.GetElement(new ElementId(system.systemId)).Name);
 
                 // The part order follows the connections outward from the picked element. That
                 // order sets the part numbers p and the "connected part" indices.
-                List<Element> elements = OrderedList(d.elements, firstElement);
+                List<Element> elements = OrderedList(system.elements, firstElement);
                 // Family instances that are not mechanical fittings are not written as parts, so
                 // they are left out, and each part's index here stays its part number p - 1.
                 elements.RemoveAll(a => a is FamilyInstance && !((a as FamilyInstance).MEPModel is MechanicalFitting));
@@ -293,7 +293,7 @@ namespace ValroRia
                                 // Rectangular ducts write height as A and width as B, in whole
                                 // millimetres. Convert.ToInt32 uses banker's rounding, so 152.5
                                 // becomes 152.
-                                output += Attributes.PlusNewLine(Convert.ToInt32((Convert.ToInt32(d0.get_Parameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM).AsDouble() * 304.8))));
+                                output += Attributes.PlusNewLine(Convert.ToInt32(d0.get_Parameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM).AsDouble() * 304.8));
                                 output += Attributes.ToNumber("Rozměr B 1", "Obecné");
                                 output += Attributes.PlusNewLine(Convert.ToInt32(d0.get_Parameter(BuiltInParameter.RBS_CURVE_WIDTH_PARAM).AsDouble() * 304.8));
                             }
@@ -337,25 +337,24 @@ namespace ValroRia
                             // Only hosted voids are in voids2, so Host is never null here.
                             if (voids2.FirstOrDefault(a => a.Host.Id.IntegerValue == d0.Id.IntegerValue) != null)
                             {
-                                FamilyInstance vo = voids2.FirstOrDefault(a => a.Host.Id.IntegerValue == d0.Id.IntegerValue);
+                                FamilyInstance ductVoid = voids2.FirstOrDefault(a => a.Host.Id.IntegerValue == d0.Id.IntegerValue);
                                 output += Attributes.ToNumber("Vybrání", "Obecné");
                                 output += Attributes.PlusNewLine("true");
                                 // Only a user-defined "Void Offset" parameter is read, which means
                                 // one whose BuiltInParameter is INVALID. Built-in parameters with
                                 // the same display name are skipped. A void without one has no
                                 // offset to write.
-                                Parameter voidOffset = vo.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset").FirstOrDefault((a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID));
+                                Parameter voidOffset = ductVoid.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset").FirstOrDefault((a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID));
                                 if (voidOffset != null)
                                 {
                                     output += Attributes.ToNumber("Vybrání - odsazení", "Obecné");
                                     output += Attributes.PlusNewLine(voidOffset.AsDouble() * 304.8);
                                 }
                                 output += Attributes.ToNumber("Vybrání - úhel", "Obecné");
-                                Transform trans = vo.GetTransform();
-                                double dx = 0.0;
+                                Transform trans = ductVoid.GetTransform();
                                 // Angle of the void's X axis to global Z, measured about the
-                                // void's own Z axis, in radians. dx is added as 0.
-                                double angle = (trans.BasisX.AngleOnPlaneTo(XYZ.BasisZ, trans.BasisZ)) + dx;
+                                // void's own Z axis, in radians.
+                                double angle = trans.BasisX.AngleOnPlaneTo(XYZ.BasisZ, trans.BasisZ);
                                 output += Attributes.PlusNewLine(angle * 180/Math.PI);
 
                             }
@@ -384,8 +383,8 @@ namespace ValroRia
                         bool Arch = false;
 
                         //create part
-                        MechanicalFitting ctg = fi.MEPModel as MechanicalFitting;
-                        List<Connector> fitConnectors = ctg.ConnectorManager.Connectors.Cast<Connector>().ToList();
+                        MechanicalFitting mechanicalFitting = fi.MEPModel as MechanicalFitting;
+                        List<Connector> fitConnectors = mechanicalFitting.ConnectorManager.Connectors.Cast<Connector>().ToList();
                         // Connectors are sorted by Id, so [0] is the lowest Id. That connector is
                         // the "supply" side for the flow values and the reference for rotations.
                         fitConnectors = fitConnectors.OrderBy(a => a.Id).ToList();
@@ -468,34 +467,34 @@ namespace ValroRia
                         // g numbers the connector profiles 1, 2, 3 and so on, in connector Id
                         // order. Round profiles write the radius for both A and B. Rectangular
                         // profiles write width as A and height as B, unrounded.
-                        foreach (var romb in fitConnectors)
+                        foreach (var fitConnector in fitConnectors)
                         {
                             output += Attributes.ToNumber(("Tvar " + g.ToString()), "Obecné");
 
-                            if (romb.Shape == ConnectorProfileType.Round)
+                            if (fitConnector.Shape == ConnectorProfileType.Round)
                             {
-                                output += Attributes.GetTvar(fi, romb);
+                                output += Attributes.GetTvar(fi, fitConnector);
                                 output += Attributes.ToNumber(("Rozměr A " + g.ToString()), "Obecné");
-                                output += Attributes.PlusNewLine(romb.Radius * 304.8);
+                                output += Attributes.PlusNewLine(fitConnector.Radius * 304.8);
                                 output += Attributes.ToNumber(("Rozměr B " + g.ToString()), "Obecné");
-                                output += Attributes.PlusNewLine(romb.Radius * 304.8);
+                                output += Attributes.PlusNewLine(fitConnector.Radius * 304.8);
                                 g++;
 
                             }
                             else
                             {
-                                output += Attributes.GetTvar(fi, romb);
+                                output += Attributes.GetTvar(fi, fitConnector);
                                 output += Attributes.ToNumber(("Rozměr A " + g.ToString()), "Obecné");
-                                output += Attributes.PlusNewLine(romb.Width * 304.8);
+                                output += Attributes.PlusNewLine(fitConnector.Width * 304.8);
                                 output += Attributes.ToNumber(("Rozměr B " + g.ToString()), "Obecné");
-                                output += Attributes.PlusNewLine(romb.Height * 304.8);
+                                output += Attributes.PlusNewLine(fitConnector.Height * 304.8);
                                 g++;
                             }
 
                         }
 
                         //write only used parameters
-                        switch (ctg.PartType)
+                        switch (mechanicalFitting.PartType)
                         {
                             case PartType.Elbow:
                                 // The diameter reads are wrapped in try/catch because a missing
@@ -527,7 +526,7 @@ namespace ValroRia
                                 if (Arch)
                                 {
                                     output += Attributes.ToNumber("Počet segmentů", "Obecné");
-                                    output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("Number of Segments").AsInteger()));
+                                    output += Attributes.PlusNewLine(fi.LookupParameter("Number of Segments").AsInteger());
                                 }
                                 output += Attributes.ToNumber("Poloměr oblouku", "Obecné");
                                 // If "FILLET RADIUS" is missing, an empty value line is written so
@@ -580,11 +579,10 @@ namespace ValroRia
                                 output += Attributes.ToNumber("Délka", "Obecné");
                                 output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("LENGTH").AsDouble() * 304.8));
 
-                                var fitConnectors0 = (ctg as MechanicalFitting).ConnectorManager.Connectors.Cast<Connector>().ToList().OrderBy(a => a.Id).ToList();
                                 // The number of connectors decides how many profile offsets and
                                 // diameters are written. Profile 1 is the main one, so the offsets
                                 // start at "Profile 2".
-                                if (fitConnectors0.Count() == 3)
+                                if (fitConnectors.Count == 3)
                                 {
                                     output += Attributes.ToNumber("Vyosení vertikální 1", "Obecné");
                                     output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("Profile 2 - Vertical Offset").AsDouble() * 304.8));
@@ -602,7 +600,7 @@ namespace ValroRia
                                     output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("DUCT_DIAMETER 3").AsDouble() * 304.8));
 
                                 }
-                                else if (fitConnectors0.Count() == 4)
+                                else if (fitConnectors.Count == 4)
                                 {
                                     output += Attributes.ToNumber("Vyosení vertikální 1", "Obecné");
                                     output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("Profile 2 - Vertical Offset").AsDouble() * 304.8));
@@ -626,7 +624,7 @@ namespace ValroRia
                                     output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("DUCT_DIAMETER 4").AsDouble() * 304.8));
 
                                 }
-                                else if (fitConnectors0.Count() == 5)
+                                else if (fitConnectors.Count == 5)
                                 {
                                     output += Attributes.ToNumber("Vyosení vertikální 1", "Obecné");
                                     output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("Profile 2 - Vertical Offset").AsDouble() * 304.8));
@@ -663,12 +661,11 @@ namespace ValroRia
                                 var mainC1 = fitConnectors.OrderBy(a => a.Id).ToList().First();
                                 output += Attributes.PlusNewLine(Convert.ToInt32(-(mainC1.CoordinateSystem.BasisZ.AngleOnPlaneTo(-XYZ.BasisX, XYZ.BasisZ) * (180 / Math.PI))));
 
-                                var fitConnectors1 = (ctg as MechanicalFitting).ConnectorManager.Connectors.Cast<Connector>().ToList().OrderBy(a => a.Id).ToList();
 
                                 // With two connectors, the offset and sizes are written only when
                                 // the family has "Profile - Vertical Offset". "DUCT_WIDTH" being
                                 // present marks a rectangular main profile.
-                                if (fitConnectors1.Count() == 2)
+                                if (fitConnectors.Count == 2)
                                 {
                                     if (fi.LookupParameter("Profile - Vertical Offset") != null)
                                     {
@@ -709,7 +706,7 @@ namespace ValroRia
                                         
                                     }
                                 }
-                                else if (fitConnectors1.Count() == 3)
+                                else if (fitConnectors.Count == 3)
                                 {
                                     output += Attributes.ToNumber("Vyosení vertikální 1", "Obecné");
                                     output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("Profile 1 - Vertical Offset").AsDouble() * 304.8));
@@ -733,7 +730,7 @@ namespace ValroRia
                                     output += Attributes.ToNumber("Průměr 3", "Obecné");
                                     output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("DUCT_DIAMETER 3").AsDouble() * 304.8));
                                 }
-                                else if (fitConnectors1.Count() == 4)
+                                else if (fitConnectors.Count == 4)
                                 {
                                     output += Attributes.ToNumber("Vyosení vertikální 1", "Obecné");
                                     output += Attributes.PlusNewLine(Convert.ToInt32(fi.LookupParameter("Profile 2 - Vertical Offset").AsDouble() * 304.8));
@@ -770,7 +767,7 @@ namespace ValroRia
                             case PartType.TapPerpendicular:
                                 // Collects every non-system element connected to the tap, so the
                                 // duct it sits on can be found.
-                                List<Connector> typeConnectors = (ctg as MechanicalFitting).ConnectorManager.Connectors.Cast<Connector>().ToList();
+                                List<Connector> typeConnectors = mechanicalFitting.ConnectorManager.Connectors.Cast<Connector>().ToList();
                                 List<Element> ductRefs = new List<Element>();
                                 foreach (var tc in typeConnectors)
                                 {
@@ -782,7 +779,6 @@ namespace ValroRia
                                         }
                                     }
                                 }
-                                XYZ bZ = XYZ.BasisZ;
                                 Duct hostDuct = null;
                                 foreach (var r in ductRefs)
                                 {
@@ -794,9 +790,9 @@ namespace ValroRia
                                         // The differences of the angle from π, 2π and 0 are
                                         // measured on the XY plane, between the tap's first
                                         // connector direction and the duct direction.
-                                        double angleTest0 = Math.Abs(v0.AngleOnPlaneTo(vc, bZ) - Math.PI);
-                                        double angleTest = Math.Abs(v0.AngleOnPlaneTo(vc, bZ) - Math.PI * 2);
-                                        double angleTest2 = Math.Abs(v0.AngleOnPlaneTo(vc, bZ));
+                                        double angleTest0 = Math.Abs(v0.AngleOnPlaneTo(vc, XYZ.BasisZ) - Math.PI);
+                                        double angleTest = Math.Abs(v0.AngleOnPlaneTo(vc, XYZ.BasisZ) - Math.PI * 2);
+                                        double angleTest2 = Math.Abs(v0.AngleOnPlaneTo(vc, XYZ.BasisZ));
 
 
                                         // The first duct for which every difference exceeds 0.2 rad
@@ -818,7 +814,6 @@ namespace ValroRia
 
                                     }
                                 }
-                                Curve c = ((hostDuct.Location as LocationCurve).Curve as Curve);
 
                                 // cOnDuct is the tap connector attached to the host duct.
                                 // cTypeConn is the other connector, the branch side.
@@ -956,31 +951,31 @@ namespace ValroRia
                                 // Families have either one "Void Offset" or numbered "Void
                                 // Offset1" to "Void Offset5". Offsets 1 and 2 are read without a
                                 // check, while 3 to 5 are written only if they exist.
-                                if ((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset").FirstOrDefault((a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID))) != null)
+                                if ((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset").FirstOrDefault((a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID))) != null)
                                 {
                                     output += Attributes.ToNumber("Vybrání - odsazení", "Obecné");
-                                    output += Attributes.PlusNewLine(Convert.ToInt32((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset").FirstOrDefault((a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8)));
+                                    output += Attributes.PlusNewLine(Convert.ToInt32((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset").FirstOrDefault((a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8)));
                                 }
                                 else
                                 {
                                     output += Attributes.ToNumber("Vybrání - odsazení", "Obecné");
-                                    output += Attributes.PlusNewLine(Convert.ToInt32(((fi.Parameters.Cast<Parameter>().ToList().FindAll((a => a.Definition.Name == "Void Offset1"))).FirstOrDefault((a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8)));
+                                    output += Attributes.PlusNewLine(Convert.ToInt32(((fi.Parameters.Cast<Parameter>().ToList().FindAll((a => a.Definition.Name == "Void Offset1"))).FirstOrDefault((a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8)));
                                     output += Attributes.ToNumber("Vybrání - odsazení 2", "Obecné");
-                                    output += Attributes.PlusNewLine(Convert.ToInt32((((fi.Parameters.Cast<Parameter>().ToList().FindAll((a => a.Definition.Name == "Void Offset2"))).FirstOrDefault((a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble()) * 304.8)));
-                                    if (((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset3")).FirstOrDefault(a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)) != null)
+                                    output += Attributes.PlusNewLine(Convert.ToInt32((((fi.Parameters.Cast<Parameter>().ToList().FindAll((a => a.Definition.Name == "Void Offset2"))).FirstOrDefault((a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble()) * 304.8)));
+                                    if (((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset3")).FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)) != null)
                                     {
                                         output += Attributes.ToNumber("Vybrání - odsazení 3", "Obecné");
-                                        output += Attributes.PlusNewLine(Convert.ToInt32(((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset3")).FirstOrDefault(a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8));
+                                        output += Attributes.PlusNewLine(Convert.ToInt32(((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset3")).FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8));
                                     }
-                                    if (((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset4")).FirstOrDefault(a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)) != null)
+                                    if (((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset4")).FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)) != null)
                                     {
                                         output += Attributes.ToNumber("Vybrání - odsazení 4", "Obecné");
-                                        output += Attributes.PlusNewLine(Convert.ToInt32(((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset4")).FirstOrDefault(a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8));
+                                        output += Attributes.PlusNewLine(Convert.ToInt32(((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset4")).FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8));
                                     }
-                                    if (((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset5")).FirstOrDefault(a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)) != null)
+                                    if (((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset5")).FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)) != null)
                                     {
                                         output += Attributes.ToNumber("Vybrání - odsazení 5", "Obecné");
-                                        output += Attributes.PlusNewLine(Convert.ToInt32(((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset5")).FirstOrDefault(a => (BuiltInParameter)(a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8));
+                                        output += Attributes.PlusNewLine(Convert.ToInt32(((fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset5")).FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID)).AsDouble() * 304.8));
                                     }
                                 }
 
@@ -1110,42 +1105,42 @@ namespace ValroRia
         {
             List<Connector> fcons = (fi.MEPModel as MechanicalFitting).ConnectorManager.Connectors.Cast<Connector>().ToList();
 
-            var firstConn = (d.Location as LocationCurve).Curve as Line;
+            var ductLine = (d.Location as LocationCurve).Curve as Line;
 
             // Sorting descending and taking Last gives the connector nearest the duct's centre
             // line.
-            Connector fitCon = fcons.OrderByDescending(a => firstConn.Distance(a.Origin)).ToList().Last();
+            Connector fitCon = fcons.OrderByDescending(a => ductLine.Distance(a.Origin)).ToList().Last();
 
 
-            XYZ p0 = firstConn.GetEndPoint(0);
-            Connector connCriteria = (d.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault());
-            XYZ frcBZ = connCriteria.CoordinateSystem.BasisX;
+            XYZ p0 = ductLine.GetEndPoint(0);
+            Connector ductConnector = (d.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault());
+            XYZ planeNormal = ductConnector.CoordinateSystem.BasisX;
             XYZ p1 = fitCon.Origin;
             XYZ vc = fitCon.CoordinateSystem.BasisZ;
 
             // A zero dot product means the connector axis is parallel to the plane. Returning 0
             // avoids dividing by zero below.
-            if (frcBZ.DotProduct(vc) == 0)
+            if (planeNormal.DotProduct(vc) == 0)
             {
                 return 0;
             }
 
-            // The ray from p1 along vc meets the plane through p0 with normal frcBZ. For example,
+            // The ray from p1 along vc meets the plane through p0 with normal planeNormal. For example,
             // with normal (0,0,1), p0.Z = 0, p1.Z = 2 and vc = (0,0,-1), distOnDir is 2, so p2.Z
             // is 0.
-            double distOnDir = (frcBZ.DotProduct(p0) - frcBZ.DotProduct(p1)) / frcBZ.DotProduct(vc);
+            double distOnDir = (planeNormal.DotProduct(p0) - planeNormal.DotProduct(p1)) / planeNormal.DotProduct(vc);
 
             XYZ p2 = p1.Add(vc.Multiply(distOnDir));
 
-            double Dist = Math.Round(firstConn.Distance(p2) * 304.8, 5);
+            double distance = Math.Round(ductLine.Distance(p2) * 304.8, 5);
             // Negative when the hit point lies below the duct start.
             if (p2.Z < p0.Z)
             {
-                return -Dist;
+                return -distance;
             }
             else
             {
-                return Dist;
+                return distance;
             }
 
         }
@@ -1220,19 +1215,19 @@ namespace ValroRia
         {
             if (e != null)
             {
-                var ductTest = e as Duct;
-                if (ductTest != null)
+                var duct = e as Duct;
+                if (duct != null)
                 {
-                    foreach (var connector in ((e as Duct).ConnectorManager.Connectors.Cast<Connector>().ToList())
+                    foreach (var connector in (duct.ConnectorManager.Connectors.Cast<Connector>().ToList())
                                                 .OrderBy(a => a.Id).ToList())
                     {
                         foreach (Connector refConnector in connector.AllRefs)
                         {
-                            if (refConnector.ConnectorType == ConnectorType.End && refConnector.Owner.Id.IntegerValue != (e as Duct).Id.IntegerValue)
+                            if (refConnector.ConnectorType == ConnectorType.End && refConnector.Owner.Id.IntegerValue != duct.Id.IntegerValue)
                             {
                                 if (!usedIds.Contains(refConnector.Owner.Id.IntegerValue) && refConnector.IsConnected)
                                 {
-                                    usedIds.Add((e as Duct).Id.IntegerValue);
+                                    usedIds.Add(duct.Id.IntegerValue);
                                     return refConnector.Owner;
                                 }
                             }
@@ -1241,24 +1236,24 @@ namespace ValroRia
                 }
                 else
                 {
-                    FamilyInstance ftest = e as FamilyInstance;
-                    if (ftest != null)
+                    FamilyInstance fitting = e as FamilyInstance;
+                    if (fitting != null)
                     {
-                        if (!(ftest.MEPModel is MechanicalFitting))
+                        if (!(fitting.MEPModel is MechanicalFitting))
                         {
                             return null;
                         }
 
-                        foreach (var connector in ((ftest.MEPModel as MechanicalFitting).ConnectorManager.Connectors.Cast<Connector>().ToList())
+                        foreach (var connector in (fitting.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList())
                                                     .OrderBy(a => a.Id).ToList())
                         {
                             foreach (Connector refConnector in connector.AllRefs)
                             {
-                                if (refConnector.ConnectorType == ConnectorType.End && refConnector.Owner.Id.IntegerValue != (ftest as FamilyInstance).Id.IntegerValue)
+                                if (refConnector.ConnectorType == ConnectorType.End && refConnector.Owner.Id.IntegerValue != fitting.Id.IntegerValue)
                                 {
                                     if (!usedIds.Contains(refConnector.Owner.Id.IntegerValue) && refConnector.IsConnected)
                                     {
-                                        usedIds.Add((e as FamilyInstance).Id.IntegerValue);
+                                        usedIds.Add(fitting.Id.IntegerValue);
                                         return refConnector.Owner;
                                     }
                                 }
