@@ -45,38 +45,38 @@ namespace ValroRia
             a.Idling += A_Idling;
             // The class name strings must match the command types exactly, or Revit cannot start
             // the button.
-            PushButtonData pb_1001 = new PushButtonData("IxvelixCreateVybrani", "Create circle segment", Assembly.GetExecutingAssembly().Location, "ValroRia.Command_Editace");
-            PushButtonData pb_1002 = new PushButtonData("IxvelixExport", "Export", Assembly.GetExecutingAssembly().Location, "ValroRia.Command_Export");
-            PushButtonData pb_1003 = new PushButtonData("IxvelixImport", "Import", Assembly.GetExecutingAssembly().Location, "ValroRia.Command_Import");
+            PushButtonData editaceButtonData = new PushButtonData("IxvelixCreateVybrani", "Create circle segment", Assembly.GetExecutingAssembly().Location, "ValroRia.Command_Editace");
+            PushButtonData exportButtonData = new PushButtonData("IxvelixExport", "Export", Assembly.GetExecutingAssembly().Location, "ValroRia.Command_Export");
+            PushButtonData importButtonData = new PushButtonData("IxvelixImport", "Import", Assembly.GetExecutingAssembly().Location, "ValroRia.Command_Import");
 
 
 
-            PushButton pb1001 = ribbonPanel.AddItem(pb_1001) as PushButton;
-            pb1001.ToolTip = "Creates the special FamilyInstance which is hosted on the Circular Duct and crops the Circular Duct to create Circular Segment Duct.";
-            PushButton pb1002 = ribbonPanel.AddItem(pb_1002) as PushButton;
-            pb1002.ToolTip = "Export the selected MEP systems to the specified .txt file. This file is then used in Ixvelix Air Tailor 2 to import the systems.";
-            PushButton pb1003 = ribbonPanel.AddItem(pb_1003) as PushButton;
-            pb1003.ToolTip = "Import the selected .txt file which was produced from Ixvelix Air Tailor 2.";
+            PushButton editaceButton = ribbonPanel.AddItem(editaceButtonData) as PushButton;
+            editaceButton.ToolTip = "Creates the special FamilyInstance which is hosted on the Circular Duct and crops the Circular Duct to create Circular Segment Duct.";
+            PushButton exportButton = ribbonPanel.AddItem(exportButtonData) as PushButton;
+            exportButton.ToolTip = "Export the selected MEP systems to the specified .txt file. This file is then used in Ixvelix Air Tailor 2 to import the systems.";
+            PushButton importButton = ribbonPanel.AddItem(importButtonData) as PushButton;
+            importButton.ToolTip = "Import the selected .txt file which was produced from Ixvelix Air Tailor 2.";
 
 
 
 
             // The library's conversion releases each icon's HBITMAP once it is copied.
-            pb1001.LargeImage = ZenneDex.Methods.Images.Bitmap2BitmapSource(Resources.PHD_vybrani, 32);
-            pb1002.LargeImage = ZenneDex.Methods.Images.Bitmap2BitmapSource(Resources.PHD_export, 32);
-            pb1003.LargeImage = ZenneDex.Methods.Images.Bitmap2BitmapSource(Resources.PHD_import, 32);
+            editaceButton.LargeImage = ZenneDex.Methods.Images.Bitmap2BitmapSource(Resources.PHD_vybrani, 32);
+            exportButton.LargeImage = ZenneDex.Methods.Images.Bitmap2BitmapSource(Resources.PHD_export, 32);
+            importButton.LargeImage = ZenneDex.Methods.Images.Bitmap2BitmapSource(Resources.PHD_import, 32);
 
 
 
-            IxvelixUpdater updaterUpgrade = new IxvelixUpdater(a.ActiveAddInId);
-            UpdaterRegistry.RegisterUpdater(updaterUpgrade);
+            IxvelixUpdater updater = new IxvelixUpdater(a.ActiveAddInId);
+            UpdaterRegistry.RegisterUpdater(updater);
             // Optional, so documents can open where the updater is not loaded.
-            UpdaterRegistry.SetIsUpdaterOptional(updaterUpgrade.GetUpdaterId(), true);
-            ElementClassFilter elements = new ElementClassFilter(typeof(Duct));
-            ElementClassFilter elements1 = new ElementClassFilter(typeof(FamilyInstance));
+            UpdaterRegistry.SetIsUpdaterOptional(updater.GetUpdaterId(), true);
+            ElementClassFilter ductFilter = new ElementClassFilter(typeof(Duct));
+            ElementClassFilter familyInstanceFilter = new ElementClassFilter(typeof(FamilyInstance));
             // Any change to a duct or family instance fires the updater.
-            UpdaterRegistry.AddTrigger(updaterUpgrade.GetUpdaterId(), elements, Element.GetChangeTypeAny());
-            UpdaterRegistry.AddTrigger(updaterUpgrade.GetUpdaterId(), elements1, Element.GetChangeTypeAny());
+            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), ductFilter, Element.GetChangeTypeAny());
+            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), familyInstanceFilter, Element.GetChangeTypeAny());
 
             return Result.Succeeded;
         }
@@ -129,8 +129,8 @@ namespace ValroRia
         public Result OnShutdown(UIControlledApplication a)
         {
             // A new instance gives the same updater id, enough to unregister.
-            IxvelixUpdater updaterDestroy = new IxvelixUpdater(a.ActiveAddInId);
-            UpdaterRegistry.UnregisterUpdater(updaterDestroy.GetUpdaterId());
+            IxvelixUpdater updater = new IxvelixUpdater(a.ActiveAddInId);
+            UpdaterRegistry.UnregisterUpdater(updater.GetUpdaterId());
             return Result.Succeeded;
         }
     }

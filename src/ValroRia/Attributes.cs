@@ -168,7 +168,7 @@ namespace ValroRia
                     // 0.2505 differs by 0.0005 and yields "2", while 0.26 yields "7". If no such
                     // parameter exists, the offset is unknown and the Void counts as "7".
                     Parameter offset = instance.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset")
-                        .FirstOrDefault(a => (BuiltInParameter)((a.Definition as InternalDefinition).BuiltInParameter) == BuiltInParameter.INVALID);
+                        .FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID);
                     if(offset != null && Math.Abs(offset.AsDouble() - d.Diameter / 2) < 0.001)
                     {
                         return ("2" + System.Environment.NewLine);
@@ -211,11 +211,11 @@ namespace ValroRia
                         // All three offsets are read as non-built-in parameters, as in the duct
                         // overload, so a built-in parameter with the same name is skipped.
                         Parameter p = fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset")
-                        .FirstOrDefault(a => (BuiltInParameter)((a.Definition as InternalDefinition).BuiltInParameter) == BuiltInParameter.INVALID);
+                        .FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID);
                         Parameter p1 = fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset1")
-                        .FirstOrDefault(a => (BuiltInParameter)((a.Definition as InternalDefinition).BuiltInParameter) == BuiltInParameter.INVALID);
+                        .FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID);
                         Parameter p2 = fi.Parameters.Cast<Parameter>().ToList().FindAll(a => a.Definition.Name == "Void Offset2")
-                        .FirstOrDefault(a => (BuiltInParameter)((a.Definition as InternalDefinition).BuiltInParameter) == BuiltInParameter.INVALID);
+                        .FirstOrDefault(a => (a.Definition as InternalDefinition).BuiltInParameter == BuiltInParameter.INVALID);
                         if(p != null)
                         {
                             // Compared with the connector's own radius, not a diameter / 2 figure,

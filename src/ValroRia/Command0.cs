@@ -42,7 +42,7 @@ namespace ValroRia
                         }
                         catch (Exception ex)
                         {
-                            System.Windows.Forms.MessageBox.Show(ex.Message.ToString() + System.Environment.NewLine + ex.StackTrace);
+                            System.Windows.Forms.MessageBox.Show(ex.Message + System.Environment.NewLine + ex.StackTrace);
                         }
                         t.Commit();
                     }
@@ -80,17 +80,17 @@ namespace ValroRia
 
             // The user's shared parameter file setting is saved here and put back after binding,
             // so the add-in's own file is used only for this run.
-            string PF = app.SharedParametersFilename;
-            string tempfile = @"C:\ProgramData\Autodesk\ApplicationPlugins\ValroRia\Ixvelix_SharedParameters.txt";
-            app.SharedParametersFilename = tempfile;
+            string currentPath = app.SharedParametersFilename;
+            string path = @"C:\ProgramData\Autodesk\ApplicationPlugins\ValroRia\Ixvelix_SharedParameters.txt";
+            app.SharedParametersFilename = path;
             bool inserted = true;
             // The finally puts the setting back even when the file is missing or a binding throws.
             try
             {
-                DefinitionFile defintionF = app.OpenSharedParameterFile();
+                DefinitionFile definitionFile = app.OpenSharedParameterFile();
                 // Only the first group in the file is read; definitions in any later group are never
                 // bound.
-                foreach (ExternalDefinition extDef in defintionF.Groups.FirstOrDefault().Definitions)
+                foreach (ExternalDefinition extDef in definitionFile.Groups.FirstOrDefault().Definitions)
                 {
                     // Any name containing "Distribution" goes to the first category alone, in a fixed
                     // group; every other definition goes to both categories, in its own group.
@@ -122,7 +122,7 @@ namespace ValroRia
             }
             finally
             {
-                app.SharedParametersFilename = PF;
+                app.SharedParametersFilename = currentPath;
             }
             // Only the last definition's insert decides this result, so an earlier failure is
             // hidden when a later insert succeeds.

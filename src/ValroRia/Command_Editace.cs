@@ -12,7 +12,7 @@ namespace ValroRia
         private static XYZ GetZvector(Document doc, Duct duct, PlanarFace planarFace)
         {
             // The duct must be located by a straight line.
-            var ductCurve = ((duct as Element).Location as LocationCurve).Curve as Line;
+            var ductCurve = (duct.Location as LocationCurve).Curve as Line;
 
             var v1 = GetPointPlanarFace(planarFace.FaceNormal, planarFace.Origin, ductCurve.Origin, ductCurve.Direction);
             // The duct origin is lifted one foot, in Revit's internal units, so the two

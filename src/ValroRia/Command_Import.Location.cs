@@ -39,9 +39,9 @@ namespace ValroRia
             // A leading or embedded minus is stripped and reapplied as a sign, and dots become
             // commas before parsing; "(1.5, -2, 0)" yields 1,5 / 2 negated / 0. A part that fails
             // to parse becomes 0.
-            x = xyz_list[0].Contains("-") ? -1 * ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[0].Replace("-", "").Replace(".", ","), (double)0) : ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[0].Replace(".", ","), (double)0);
-            y = xyz_list[1].Contains("-") ? -1 * ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[1].Replace("-", "").Replace(".", ","), (double)0) : ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[1].Replace(".", ","), (double)0);
-            z = xyz_list[2].Contains("-") ? -1 * ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[2].Replace("-", "").Replace(".", ","), (double)0) : ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[2].Replace(".", ","), (double)0);
+            x = xyz_list[0].Contains("-") ? -1 * ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[0].Replace("-", "").Replace(".", ","), 0) : ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[0].Replace(".", ","), 0);
+            y = xyz_list[1].Contains("-") ? -1 * ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[1].Replace("-", "").Replace(".", ","), 0) : ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[1].Replace(".", ","), 0);
+            z = xyz_list[2].Contains("-") ? -1 * ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[2].Replace("-", "").Replace(".", ","), 0) : ZenneDex.Methods.CCMath.TryParseUniversal(xyz_list[2].Replace(".", ","), 0);
 
 
             return new XYZ(x, y, z);

@@ -105,13 +105,10 @@ namespace ValroRia
         {
             pBar.Value = 0;
         }
-        /// <summary>
-        /// Despite the names, bl and Vis toggle IsEnabled, not Visibility.
-        /// </summary>
-        public bool bl = false;
-        public void VisibilitySwitch()
+        public bool enabled = false;
+        public void EnabledSwitch()
         {
-            if (bl)
+            if (enabled)
             {
                 this.IsEnabled = true;
             }
@@ -120,11 +117,11 @@ namespace ValroRia
                 this.IsEnabled = false;
             }
         }
-        public void Vis(bool b)
+        public void SetEnabled(bool b)
         {
-            this.bl = b;
+            this.enabled = b;
             this.pBar.Dispatcher.Invoke(
-                    new System.Action(VisibilitySwitch),
+                    new System.Action(EnabledSwitch),
                     System.Windows.Threading.DispatcherPriority.Background);
         }
     }

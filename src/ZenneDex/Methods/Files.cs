@@ -194,8 +194,8 @@ namespace ZenneDex.Methods
         {
             try
             {
-                MessageBoxResult a = System.Windows.MessageBox.Show(messageText, title, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
-                if (a == MessageBoxResult.Yes)
+                MessageBoxResult answer = System.Windows.MessageBox.Show(messageText, title, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+                if (answer == MessageBoxResult.Yes)
                 {
                     // A document that was never saved, or whose file is gone, has no usable path,
                     // so it is saved as a new file.
@@ -207,11 +207,11 @@ namespace ZenneDex.Methods
                     }
                     else
                     {
-                        var aa = new FolderBrowserDialog();
-                        if (aa.ShowDialog() == DialogResult.OK)
+                        var folderBrowserDialog = new FolderBrowserDialog();
+                        if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
                         {
                             // save as
-                            string path = Path.Combine(aa.SelectedPath, doc.Title);
+                            string path = Path.Combine(folderBrowserDialog.SelectedPath, doc.Title);
                             // Appends the extension when the title lacks it, e.g. "Project1"
                             // becomes "Project1.rvt".
                             if (!path.EndsWith(".rvt"))
@@ -226,7 +226,7 @@ namespace ZenneDex.Methods
                         }
                     }
                 }
-                else if (a == MessageBoxResult.Cancel)
+                else if (answer == MessageBoxResult.Cancel)
                 {
                     return false;
                 }

@@ -20,8 +20,8 @@ namespace ZenneDex.Methods
 
             if (firstDateTime < secondDateTime)
             {
-                int timeSpan = firstDateTime.AddSeconds(tolerance).CompareTo(secondDateTime);
-                if (timeSpan == 0 || timeSpan == 1)
+                int comparison = firstDateTime.AddSeconds(tolerance).CompareTo(secondDateTime);
+                if (comparison == 0 || comparison == 1)
                 {
                     
 
@@ -30,9 +30,9 @@ namespace ZenneDex.Methods
             }
             else
             {
-                int timeSpan = secondDateTime.AddSeconds(tolerance).CompareTo(firstDateTime);
+                int comparison = secondDateTime.AddSeconds(tolerance).CompareTo(firstDateTime);
 
-                if (timeSpan == 0 || timeSpan == 1)
+                if (comparison == 0 || comparison == 1)
                 {
                     return true;
                 }
