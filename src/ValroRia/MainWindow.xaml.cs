@@ -499,19 +499,19 @@ namespace ValroRia
 					// comparisons below can read MEPSystem.Id.
 					allFI.RemoveAll(a => (a.MEPModel as MechanicalFitting).ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault().MEPSystem == null);
 
-					Element TempOznac = uidoc.Document.GetElement(reference);
+					Element oznacenyPrvek = uidoc.Document.GetElement(reference);
 					View v = uidoc.ActiveView;
 					UIView activeUIView = uidoc.GetOpenUIViews().ToList().FirstOrDefault(a => a.ViewId.IntegerValue == v.Id.IntegerValue);
 
-					if (TempOznac is Duct)
+					if (oznacenyPrvek is Duct)
 					{
-						Duct d = TempOznac as Duct;
+						Duct d = oznacenyPrvek as Duct;
 						elementiKeOznaceni.AddRange(allDucts.FindAll(a => a.MEPSystem.Id.IntegerValue == d.MEPSystem.Id.IntegerValue));
 						elementiKeOznaceni.AddRange(allFI.FindAll(a => (a.MEPModel as MechanicalFitting).ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault().MEPSystem.Id.IntegerValue == d.MEPSystem.Id.IntegerValue));
 					}
-					else if (TempOznac is FamilyInstance)
+					else if (oznacenyPrvek is FamilyInstance)
 					{
-						FamilyInstance f = TempOznac as FamilyInstance;
+						FamilyInstance f = oznacenyPrvek as FamilyInstance;
 
 						// A fitting's system is taken from its first connector only.
 						int system = (f.MEPModel as MechanicalFitting).ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault().MEPSystem.Id.IntegerValue;

@@ -24,17 +24,16 @@ namespace ZenneDex.Methods
         /// </summary>
         public static BitmapSource Bitmap2BitmapSource(System.Drawing.Bitmap bitmap, int size)
         {
-            
-           // The BitmapSource holds its own copy, so the HBITMAP from GetHbitmap is released.
-           IntPtr hBitmap = bitmap.GetHbitmap();
-           try
-           {
-               return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(size, size));
-           }
-           finally
-           {
-               DeleteObject(hBitmap);
-           }
+            // The BitmapSource holds its own copy, so the HBITMAP from GetHbitmap is released.
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(size, size));
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
 
         /// <summary>
